@@ -1,0 +1,41 @@
+using System;
+using System.Windows;
+using DE.Model.Library;
+using DE.Common.Licences;
+using DE.Model;
+using DE.Model.IO;
+
+namespace DE.ViewModel.Dialogs
+{
+    /// <summary>
+    /// 만료된 도서 삭제 결정 관련 다이얼로그 뷰모델
+    /// </summary>
+    class OpenExpiredBookDialogViewModel : ViewModelBase, IConfirmDialogViewModel, IDisposable
+    {
+        #region IConfirmDialogViewModel member
+
+        public void Confirm()
+        {
+            // Removal runs only if Check was the last call. isToRemove defaults to false, so
+            // confirming without checking leaves the book in place.
+            if (this.isToRemove)
+            {
+                // Executes the RemoveBook routed command with no parameter and no target element.
+                Commands.RemoveBook.Execute(null, null);
+            }
+        }
+
+        public void Check()
+        {
+            this.isToRemove = true;
+        }
+
+        public void UnCheck()
+        {
+            this.isToRemove = false;
+        }
+        public bool isToRemove = false;
+
+        #endregion
+    }
+}
