@@ -7,11 +7,8 @@ using System.Windows.Input;
 
 using DE.Model.VO;
 using DE.View.Utils;
-using DE.View.Dialog;
-using DE.View.Effects;
 using DE.Model.Utils;
 using DE.ViewModel;
-using DE.View.BookList;
 using System.Windows.Automation.Peers;
 using DE.Properties;
 using DE.View.Automation;

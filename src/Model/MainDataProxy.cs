@@ -11,7 +11,6 @@ using DE.Model.Events;
 using System.Collections.ObjectModel;
 using DE.LocalResources;
 using Microsoft.Win32;
-using DE.Model.Services;
 
 namespace DE.Model
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using DE.Model.RO;
 using DE.Model.Utils;
 using DE.Model.VO;
 using System.Text;

@@ -1,4 +1,3 @@
-using DE.Controller;
 using DE.Model;
 using DE.View.Dialogs;
 using DE.View.Utils;

@@ -20,7 +20,6 @@ using DE.ViewModel;
 using DE.View.Utils;
 using DE.View.Dialogs;
 using DE.Utils;
-using DE.Logging;
 
 namespace DE.View
 {

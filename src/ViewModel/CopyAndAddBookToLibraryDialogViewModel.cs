@@ -4,12 +4,9 @@ using DE.View.Utils;
 using DE.View;
 using System;
 using DE.Model.Events;
-using NSDE.SystemUtility.Commands;
 using System.Windows.Threading;
 using DE.Model.VO;
 using DE.ViewModel.Dialogs;
-using DE.Model.Commands;
-using DE.ViewModel.Utils;
 using DE.View.Dialogs;
 using DE.LocalResources;
 

@@ -21,7 +21,6 @@ using DE.Model.VO;
 using DE.Model.Copy;
 using DE.Model.Utils;
 using DE.View;
-using DE.View.InternalPane;
 using DE.ViewModel.Dialogs;
 using Forms = System.Windows.Forms;
 

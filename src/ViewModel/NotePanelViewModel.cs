@@ -1,5 +1,3 @@
-using DE.DataAccess;
-using DE.Model.DataObject;
 using DE.Model.VO;
 using DE.View;
 using System;

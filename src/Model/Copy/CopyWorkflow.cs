@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using DE.Model.RO;
 using DE.Model.VO;
 using DE.Model.Utils;
 using DE.View.Copy;
 using DE.ViewModel;
-using DE.Util;
 using DE.LocalResources;
 
 namespace DE.Model.Copy

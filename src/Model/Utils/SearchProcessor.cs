@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows;
 using DE.Model.VO;
-using DE.Model.WO;
 
 namespace DE.Model.Utils
 {

@@ -7,8 +7,6 @@ using System.Text;
 using System.Text;
 
 using DE.Model.Utils;
-using DE.Model.Files;
-using DE.Model.Events.EditBookshelf;
 using DE.Properties;
 
 namespace DE.Model.VO

@@ -1,4 +1,3 @@
-using DE.Model.Workflow;
 using DE.Model.Utils;
 
 namespace DE.Model.VO

@@ -1,5 +1,3 @@
-using DE.Common.Tools;
-using DE.Common.Utils;
 using DE.Model.Utils;
 using DE.Model.VO;
 using System;

@@ -9,14 +9,8 @@ using System.ComponentModel;
 using System.Windows.Data;
 using System.Windows.Automation.Peers;
 using DE.Model.VO;
-using DE.Model.Workflow;
-using DE.View.Reading;
 using DE.Model.Fulfillment;
-using DE.Model.DataUtils;
-using DE.Model.History;
-using DE.Model.Preferences;
 using DE.Model.Activation;
-using International;
 using DE.LocalResources;
 
 namespace DE.View.Activation

@@ -8,7 +8,6 @@ using DE.Model.Activation;
 using DE.Utils;
 using DE.LocalResources;
 using DE.Model.Utils;
-using DE.View.Component;
 
 namespace DE.View.Activation
 {

@@ -1,4 +1,3 @@
-using DE.Common.Utils;
 using DE.Model.Utils;
 using System.Windows;
 using System.Windows.Automation.Peers;

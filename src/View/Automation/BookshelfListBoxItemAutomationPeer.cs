@@ -1,5 +1,3 @@
-using DE.Common.Utils;
-using DE.Model.Trace;
 using DE.Model.Utils;
 using DE.Model.VO;
 using DE.ViewModel;

@@ -1,21 +1,13 @@
 using System;
 using System.Windows.Controls;
-using DE.Common.Licences;
 using DE.ViewModel.Dialogs;
 using System.Windows;
 using DE.LocalResources;
-using DE.Model.Base;
 using DE.Model;
-using DE.Model.Argument;
-using DE.Model.Log;
 using DE.Model.Utils;
-using DE.Model.Library;
 
-using DE.View.CoreAutomation;
 using DE.ViewModel;
-using DE.ViewModel.Utils;
 using DE.Model.Copy;
-using DE.ViewModel.Copy;
 
 namespace DE.View.Copy
 {

@@ -1,4 +1,3 @@
-using DE.Common.Utils;
 using DE.LocalResources;
 using DE.Model.Copy;
 using System;

@@ -8,7 +8,6 @@ using DE.Model.Utils;
 using System.Runtime.InteropServices;
 using DE.Model.Events;
 using DE.View.Passhash;
-using DE.Model.Interoperability;
 
 namespace DE.View.Passhash
 {

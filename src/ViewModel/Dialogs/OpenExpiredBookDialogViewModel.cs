@@ -1,9 +1,6 @@
 using System;
 using System.Windows;
-using DE.Model.Library;
-using DE.Common.Licences;
 using DE.Model;
-using DE.Model.IO;
 
 namespace DE.ViewModel.Dialogs
 {
