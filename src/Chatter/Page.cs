@@ -30,6 +30,14 @@ namespace Chatter
             }
         }
 
+        /// <summary>
+        /// Equal when both ranges have the same start and end.
+        /// </summary>
+        public bool Compare(Range range)
+        {
+            return StartPos == range.StartPos && EndPos == range.EndPos;
+        }
+
         public override string ToString()
         {
             return "Range : { " + StartPos.ToString() + ", " + EndPos.ToString() + " }" + ":Length:" + Length.ToString() + ":[" + StartPos.ToString() + ", " + (StartPos + Length).ToString() + "]\n";

@@ -78,7 +78,7 @@ namespace DE.Model
         public Boolean LoadLibrary()
         {
             IntPtr libHandle = new IntPtr();
-            RET_CODE ret = RMSDK_API.library_load((uint)0, out libHandle);
+            RET_CODE ret = RMSDK_API.library_load((uint)0, ref libHandle);
             return ret == RET_CODE.SUCCESS ? true : false;
         }
 

@@ -5,7 +5,7 @@ using System.Windows.Media.Animation;
 
 namespace DE.View
 {
-    public class BookmarkFlag : ImageButton
+    public partial class BookmarkFlag : ImageButton
     {
         /// <summary>
         /// The flag's size in pixels. HEIGHT is also the distance the flag moves when it flies out.
@@ -37,7 +37,7 @@ namespace DE.View
         }
 
         public BookmarkFlag()
-        { }
+        { InitializeComponent(); }
 
         public void FlyIn()
         {

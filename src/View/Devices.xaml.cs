@@ -149,12 +149,12 @@ namespace DE.View
                     if (!bIsEnabled)
                     {
                         MainWindow.Instance.IsEnabled = false; // disable MainWindow again
-                        if (MainWindow.Instance.ViewModel.cs != null && MainWindow.Instance.ViewModel.cs.CurrentCopyDialog != null)
+                        if (MainWindow.Instance.ViewModel.copyWorkflow != null && MainWindow.Instance.ViewModel.copyWorkflow.CurrentCopyDialog != null)
                         {
                             // Toggling Topmost on and off brings the open copy dialog back in
                             // front of the main window after the focus change.
-                            MainWindow.Instance.ViewModel.cs.CurrentCopyDialog.Topmost = true;
-                            MainWindow.Instance.ViewModel.cs.CurrentCopyDialog.Topmost = false;
+                            MainWindow.Instance.ViewModel.copyWorkflow.CurrentCopyDialog.Topmost = true;
+                            MainWindow.Instance.ViewModel.copyWorkflow.CurrentCopyDialog.Topmost = false;
                         }
                     }
                 }

@@ -20,6 +20,7 @@ using DE.ViewModel;
 using DE.View.Utils;
 using DE.View.Dialogs;
 using DE.Utils;
+using CursorType = DE.Model.Utils.CursorType;
 
 namespace DE.View
 {

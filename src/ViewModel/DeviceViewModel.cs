@@ -20,7 +20,7 @@ namespace DE.ViewModel
         public ObservableCollection<DeviceVO> Devices
         {
 		    get { return devices; }
-		    private set { devices = value;}
+		    private set { devices = value; OnPropertyChanged("Devices");}
 	    }
 
         public event EventHandler<DeviceLibraryEventArgs> DeviceRemoved;

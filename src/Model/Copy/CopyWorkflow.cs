@@ -82,7 +82,7 @@ namespace DE.Model.Copy
             else
                 Marshal.WriteInt32(dataChecked, 0);
             IntPtr dataUserAction = Marshal.AllocHGlobal(Marshal.SizeOf(int_size));
-            Marshal.WriteInt32(dataUserAction, (int)USER_ACTION.DUPLICATE);
+            Marshal.WriteInt32(dataUserAction, (int)COPY_DUPLICATE_OPTION.CDO_DUPLICATE);
 
             this.CopyDataProxy.UpdateCopyWorkflow(CurrentCWHandler, COPY_USER_ACTION.CUA_NEXT, dataUserAction, dataChecked);
         }
@@ -96,7 +96,7 @@ namespace DE.Model.Copy
             else
                 Marshal.WriteInt32(dataChecked, 0);
             IntPtr dataUserAction = Marshal.AllocHGlobal(Marshal.SizeOf(int_size));
-            Marshal.WriteInt32(dataUserAction, (int)USER_ACTION.REPLACE);
+            Marshal.WriteInt32(dataUserAction, (int)COPY_DUPLICATE_OPTION.CDO_REPLACE);
 
             this.CopyDataProxy.UpdateCopyWorkflow(CurrentCWHandler, COPY_USER_ACTION.CUA_NEXT, dataUserAction, dataChecked);
         }
@@ -110,7 +110,7 @@ namespace DE.Model.Copy
             else
                 Marshal.WriteInt32(dataChecked, 0);
             IntPtr dataUserAction = Marshal.AllocHGlobal(Marshal.SizeOf(int_size));
-            Marshal.WriteInt32(dataUserAction, (int)USER_ACTION.DONT_COPY);
+            Marshal.WriteInt32(dataUserAction, (int)COPY_DUPLICATE_OPTION.CDO_SKIP);
 
             this.CopyDataProxy.UpdateCopyWorkflow(CurrentCWHandler, COPY_USER_ACTION.CUA_NEXT, dataUserAction, dataChecked);
         }
@@ -247,25 +247,25 @@ namespace DE.Model.Copy
                     string errMsg = string.Empty;
                     switch (error_code)
                     {
-                        case (int)RET_CODE_ERROR.DRM_NOT_SUPPORTED:
+                        case (int)COPY_ERROR.CE_COPY_NOT_ALLOWED:
                             errMsg = CopyRes.STR_COPY_NOT_ALLOWED;
                             break;
-                        case (int)RET_CODE_ERROR.NO_SPEACE_IN_TARGET_LIBRARY:
+                        case (int)COPY_ERROR.CE_FAILED_TO_ADD_TARGET_LIBRARY:
                             errMsg = CopyRes.STR_FAILED_TO_ADD_TARGET_LIBRARY;
                             break;
-                        case (int)RET_CODE_ERROR.FAIL_TO_READ_SOURCE:
+                        case (int)COPY_ERROR.CE_FAILED_TO_READ_SRC_FILE:
                             errMsg = CopyRes.STR_FAILED_TO_READ_SRC_FILE;
                             break;
-                        case (int)RET_CODE_ERROR.FAIL_TO_WRITE_TARGET:
+                        case (int)COPY_ERROR.CE_FAILED_TO_WRITE_DEST_FILE:
                             errMsg = CopyRes.STR_FAILED_TO_WRITE_DEST_FILE;
                             break;
-                        case (int)RET_CODE_ERROR.FATAL_ERROR:
+                        case (int)COPY_ERROR.CE_FATAL_ERROR:
                             errMsg = CopyRes.STR_FATAL_ERROR;
                             break;
-                        case (int)RET_CODE_ERROR.TARGET_MEDIA_REMOVED:
+                        case (int)COPY_ERROR.CE_TARGET_PARTITION_REMOVED:
                             errMsg = CopyRes.STR_TARGET_PARTITION_REMOVED;
                             break;
-                        case (int)RET_CODE_ERROR.DEVICE_COPY_ACT_ERROR:                            
+                        case (int)COPY_ERROR.CE_FAILED_TO_AUTHORIZE_TAGET_DEVICE:                            
                             errMsg = getErrorMessage(Marshal.PtrToStringAnsi(param2));
                             break;
                     }

@@ -140,5 +140,22 @@ namespace DE.Model.Resources
     public static ImageSource NotInLibraryBtn_Press = ModelUtils.InitBitmapResource(pathReadingViewOptionsBar + "notInLibraryBtn_Press.png");
     public static ImageSource NotInLibraryBtn_HC_Black = ModelUtils.InitBitmapResource(pathReadingViewOptionsBar + "notInLibraryBtn_HC_Black.png");
     public static ImageSource NotInLibraryBtn_HC_White = ModelUtils.InitBitmapResource(pathReadingViewOptionsBar + "notInLibraryBtn_HC_White.png");
+
+    // List Options
+    private static string pathListOptions = "/Assets/";
+
+    /// <summary>
+    /// The info button has a normal set and a white set; the white set serves both high contrast
+    /// themes.
+    /// </summary>
+    public static ImageSource InfoBtn_Normal = ModelUtils.InitBitmapResource(pathListOptions + "InfoBtn_Normal.png");
+    public static ImageSource InfoBtn_Over = ModelUtils.InitBitmapResource(pathListOptions + "InfoBtn_Over.png");
+    public static ImageSource InfoBtn_Press = ModelUtils.InitBitmapResource(pathListOptions + "InfoBtn_Press.png");
+    public static ImageSource InfoBtn_Disable = ModelUtils.InitBitmapResource(pathListOptions + "InfoBtn_Disable.png");
+
+    public static ImageSource InfoWhtBtn_Normal = ModelUtils.InitBitmapResource(pathListOptions + "InfoWhtBtn_Normal.png");
+    public static ImageSource InfoWhtBtn_Over = ModelUtils.InitBitmapResource(pathListOptions + "InfoWhtBtn_Over.png");
+    public static ImageSource InfoWhtBtn_Press = ModelUtils.InitBitmapResource(pathListOptions + "InfoWhtBtn_Press.png");
+    public static ImageSource InfoWhtBtn_Disable = ModelUtils.InitBitmapResource(pathListOptions + "InfoWhtBtn_Disable.png");
   }
 }

@@ -16,7 +16,7 @@ namespace DE.Model.Utils
             if (perm.IsConsumable() == false) return RET_CODE.SUCCESS;
             
             RET_CODE retVal = RET_CODE.SUCCESS;
-            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, out retVal);
+            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, ref retVal);
             if (rightsHandle == IntPtr.Zero) return RET_CODE.FAILED;
 
             RET_CODE ret = MainDataProxy.Instance.PermissionDataProxy.consume(rightsHandle, perm, count);
@@ -31,7 +31,7 @@ namespace DE.Model.Utils
             if (reader == null || reader.Handle == IntPtr.Zero) return 0;
 
             RET_CODE retVal = RET_CODE.SUCCESS;
-            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, out retVal);
+            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, ref retVal);
             if (rightsHandle == IntPtr.Zero) return 0;
 
             int count = MainDataProxy.Instance.PermissionDataProxy.getCurrentCount(rightsHandle, perm);
@@ -45,7 +45,7 @@ namespace DE.Model.Utils
             if (book == null || book.Handle == IntPtr.Zero) return 0;
 
             RET_CODE retVal = RET_CODE.SUCCESS;
-            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(book.Handle, book.Type, out retVal);
+            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(book.Handle, book.Type, ref retVal);
             if (rightsHandle == IntPtr.Zero) return 0;
 
             int count = MainDataProxy.Instance.PermissionDataProxy.getCurrentCount(rightsHandle, perm);
@@ -156,7 +156,7 @@ namespace DE.Model.Utils
             }
 
             RET_CODE retVal = RET_CODE.SUCCESS;
-            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, out retVal);
+            IntPtr rightsHandle = MainDataProxy.Instance.PermissionDataProxy.getRights(reader.Handle, ref retVal);
 
             int count = MainDataProxy.Instance.PermissionDataProxy.getCurrentCount(rightsHandle, perm);
             MainDataProxy.Instance.PermissionDataProxy.releaseRights(rightsHandle);

@@ -107,7 +107,7 @@ namespace DE.Model.Utils
                 if (ModelUtils.CompareLocation(BackwardSearchRange.StartLocation, BackwardSearchRange.EndLocation) != 0 || currentSearchIndex == 0)
                 {
                     result = RMSDK_API.reader_findText(ReaderHandle, BackwardSearchRange.StartLocation, BackwardSearchRange.EndLocation,
-                          SEARCH_FLAGS.SF_BACKWARD | SEARCH_FLAGS.SF_WRAP, byteStringToFind, ref rangeStartLocation, ref rangeEndLocation);
+                          SEARCH_FLAGS.SF_BACK | SEARCH_FLAGS.SF_WRAP, byteStringToFind, ref rangeStartLocation, ref rangeEndLocation);
                 }
                 else
                 {

@@ -13,14 +13,14 @@ namespace DE.Model.VO
     {
         /// <summary>
         /// Classifies stored XML without building a bookmark. A selection whose start equals its
-        /// end is a point note (annotation); any span is a highlight. Expects data to hold a target
+        /// end is a point (bookmark); any span is an annotation. Expects data to hold a target
         /// element with a selection child.
         /// </summary>
         public static BOOKMARK_TYPE GetDataType(XmlElement data)
         {
             SelectionVO selection = new SelectionVO(data[TARGET_ELEMENT][SelectionVO.NAME]);
             selection.UpdateData();
-            return selection.StartLocation == selection.EndLocation ? BOOKMARK_TYPE.ANNOTATION : BOOKMARK_TYPE.HIGHLIGHT;
+            return selection.StartLocation == selection.EndLocation ? BOOKMARK_TYPE.BOOKMARK : BOOKMARK_TYPE.ANNOTATION;
         }
 
         public static readonly string NAME = "annotation";

@@ -30,7 +30,7 @@ namespace DE.Model.VO
         /// and GenerateRecentReadBook fills at most this many.
         /// </summary>
         private static readonly int RECENT_READ_BOOK_COUNT = 4;
-        private static readonly string TAG_NAME_PRIFEIX = Resources.STR_UNTITLEDBOOKSHELF;
+        private static readonly string TAG_NAME_PRIFEIX = DE.Properties.Resources.STR_UNTITLEDBOOKSHELF;
         /// <summary>
         /// Prefix for generated tag IDs; CreateTagHelper numbers them from 1, e.g. "private:ub1",
         /// "private:ub2".
@@ -373,12 +373,12 @@ namespace DE.Model.VO
                     return false;
             }
 
-            if(name.Equals(Resources.STR_ALLITEMS)||
-                name.Equals(Resources.STR_NOTREAD)||
-                name.Equals(Resources.STR_RECENTLYREAD)||
-                name.Equals(Resources.STR_RECENTLYADDED)||
-                name.Equals(Resources.STR_BORROWED)||
-                name.Equals(Resources.STR_PURCHASED))
+            if(name.Equals(DE.Properties.Resources.STR_ALLITEMS)||
+                name.Equals(DE.Properties.Resources.STR_NOTREAD)||
+                name.Equals(DE.Properties.Resources.STR_RECENTLYREAD)||
+                name.Equals(DE.Properties.Resources.STR_RECENTLYADDED)||
+                name.Equals(DE.Properties.Resources.STR_BORROWED)||
+                name.Equals(DE.Properties.Resources.STR_PURCHASED))
                 return false;
             return true;
         }

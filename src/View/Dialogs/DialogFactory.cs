@@ -293,7 +293,7 @@ namespace DE.View.Dialogs
         /// </summary>
         public static void ShowPrintProgress(XpsDocumentWriter writer, int totalPageCount)
         {
-            ProgressDialog progress = new ProgressDialog()
+            FulfillmentProgressDialog progress = new FulfillmentProgressDialog()
             {
                 Width = 445.0,
                 Height = 155.0,
