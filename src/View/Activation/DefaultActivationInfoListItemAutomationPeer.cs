@@ -31,7 +31,7 @@ namespace DE.View.Activation
                 if (radioButton != null && radioButton.Owner != null)
                 {
                     System.Windows.Controls.RadioButton owner = radioButton.Owner as System.Windows.Controls.RadioButton;
-                    TextBlock textBlock = ViewUtils.FindVisualChild<TextBlock>(owner);
+                    TextBlock textBlock = owner.FindVisualChild<TextBlock>();
                     if (textBlock != null)
                     {
                         name = textBlock.Text;

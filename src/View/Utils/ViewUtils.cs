@@ -9,7 +9,7 @@ namespace DE.View.Utils
     /// Depth-first, pre-order searches of the WPF visual tree that return the first match in child
     /// order, or null.
     /// </summary>
-    public class ViewUtils
+    public static class ViewUtils
     {
         /// <summary>
         /// attempt to find the type from the given DependencyObject
@@ -17,7 +17,7 @@ namespace DE.View.Utils
         /// <typeparam name="childItem"></typeparam>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static childItem FindVisualChild<childItem>(DependencyObject obj) where childItem : DependencyObject
+        public static childItem FindVisualChild<childItem>(this DependencyObject obj) where childItem : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {
