@@ -193,7 +193,7 @@ namespace DE.ViewModel
                 // A zero-tick date means the time was never recorded; an empty string is shown
                 // instead of the minimum date.
                 if (_book.CreationTime.Ticks != 0)
-                    return string.Format(ItemInfoViewRes.FORMAT_DATE_TIME_FORMAT, _book.CreationTime);
+                    return _book.CreationTime.ToString(ItemInfoViewRes.FORMAT_DATE_TIME_FORMAT);
                 else return string.Empty;
             }
         }
@@ -206,7 +206,7 @@ namespace DE.ViewModel
             get
             {
                 if (_book.LastReadTime.Ticks != 0)
-                    return string.Format(ItemInfoViewRes.FORMAT_DATE_TIME_FORMAT, _book.LastReadTime);
+                    return _book.LastReadTime.ToString(ItemInfoViewRes.FORMAT_DATE_TIME_FORMAT);
                 else return string.Empty;
             }
         }

@@ -145,7 +145,7 @@ namespace DE.View.Dialogs
                 ViewModel = new ViewModel.Dialogs.OpenExpiredBookDialogViewModel(),
                 TitleTxt = LocalResources.SystemDialogRes.STR_OPENBOOKFAILED_TITLE + bookTitle,
                 ContentTxt = LocalResources.SystemDialogRes.STR_OPENEXPIREDBOOK_CONTENT,
-                ConfirmTxt = LocalResources.SystemDialogRes.STR_OPENEXPIREDBOOK_CONFIRM_MSG,
+                ConfirmTxt = String.Format(LocalResources.SystemDialogRes.STR_OPENEXPIREDBOOK_CONFIRM_MSG, bookTitle),
                 ConfirmBtnTxt = LocalResources.SystemDialogRes.STR_OK_BTN,
                 IsCancelable = false,
             };
