@@ -57,7 +57,7 @@ namespace DE.Model
             // the folder path handed to rmsdk_init, encoded as UTF-8 bytes.
             string path = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
             path += "resources\\";
-            Byte[] rsPath = Encoding.UTF8.GetBytes(path);
+            Byte[] rsPath = Encoding.UTF8.GetBytes(path + "\0");
             RET_CODE ret = RMSDK_API.rmsdk_init(rsPath);
 
             // The version string is read only once, at construction, after rmsdk_init has run;
@@ -99,7 +99,7 @@ namespace DE.Model
             // shows the invalid-name dialog and returns false.
             if (book != "" && ModelUtils.CheckFileValid(book, rawpath))
             {
-                byte[] c_filePath = Encoding.UTF8.GetBytes(filePath);
+                byte[] c_filePath = Encoding.UTF8.GetBytes(filePath + "\0");
                 RET_CODE ret = RMSDK_API.library_addRecord(GetPrimaryLibrary().Handle, c_filePath, t);
                 // Each known SDK refusal maps to its own dialog; the duplicate dialog appears only
                 // while the add-book dialog is flagged as showing.

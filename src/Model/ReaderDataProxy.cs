@@ -152,7 +152,7 @@ namespace DE.Model
         {
             // The page name is sent as UTF-8 bytes. The engine's result is treated as a fractional
             // page position, and a negative value means the name was not found.
-            double position = RMSDK_API.reader_getPagePositionByPageName(ReaderVO.Handle, System.Text.Encoding.UTF8.GetBytes(pageName));
+            double position = RMSDK_API.reader_getPagePositionByPageName(ReaderVO.Handle, System.Text.Encoding.UTF8.GetBytes(pageName + "\0"));
             // Positions at or past PageCount are rejected along with the not-found case. For
             // example, with 10 pages, 10.0 fails and 9.5 passes.
             if (position < 0 || position >= ReaderVO.PageCount)

@@ -76,7 +76,7 @@ namespace DE.Model.Utils
         public RangeVO Search(bool isForward)
         {
             // Init must be called before this, because a null StringToFind makes GetBytes throw.
-            byte[] byteStringToFind = System.Text.Encoding.UTF8.GetBytes(StringToFind);
+            byte[] byteStringToFind = System.Text.Encoding.UTF8.GetBytes(StringToFind + "\0");
 
             IntPtr rangeStartLocation = System.IntPtr.Zero;
             IntPtr rangeEndLocation = System.IntPtr.Zero;

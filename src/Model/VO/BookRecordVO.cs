@@ -120,8 +120,8 @@ namespace DE.Model.VO
         #region Record data
 
         /// <summary>
-        /// Reads what a record keeps from the time it was added: its content URL, type and
-        /// creation time.
+        /// Reads what a record keeps from the time it was added: its content URL, type, creation
+        /// time, and for a loan whether it is returnable and when it expires.
         /// </summary>
         public void InitData()
         {
@@ -134,10 +134,19 @@ namespace DE.Model.VO
             long time = 0;
             RMSDK_API.record_getCreationTime(Handle, ref time);
             CreationTime = DateUtils.ConvertUtcMillisecondToLocalTime(time);
+
+            Returnable = GetPrivateData(ModelUtils.DE_ADEPT_NS, ModelUtils.RECORD_PRIVATE_RETURNABLE, "");
+
+            // The expiration is kept as UTC milliseconds; none or an unreadable value means no
+            // expiration (0 ticks).
+            long expiration;
+            Expiration = long.TryParse(GetPrivateData(ModelUtils.DE_ADEPT_NS, ModelUtils.RECORD_PRIVATE_EXPIRATION, ""), out expiration)
+                ? DateUtils.ConvertUtcMillisecondToLocalTime(expiration) : new DateTime();
+            CheckExpiration();
         }
 
         /// <summary>
-        /// Rereads the whole record: metadata, reading state, status and expiration. Tags are
+        /// Rereads the whole record: the data of InitData, metadata, reading state and status. Tags are
         /// read separately (UpdateTagList or DeviceLibraryVO.UpdateBookTagList).
         /// </summary>
         public void UpdateData()
@@ -167,15 +176,6 @@ namespace DE.Model.VO
                 Status.Progress = BOOK_STATUS_PROGRESS.READING;
             else
                 Status.Progress = BOOK_STATUS_PROGRESS.NEW;
-
-            Returnable = GetPrivateData(ModelUtils.DE_ADEPT_NS, ModelUtils.RECORD_PRIVATE_RETURNABLE, "");
-
-            // The expiration is kept as UTC milliseconds; none or an unreadable value means no
-            // expiration (0 ticks).
-            long expiration;
-            Expiration = long.TryParse(GetPrivateData(ModelUtils.DE_ADEPT_NS, ModelUtils.RECORD_PRIVATE_EXPIRATION, ""), out expiration)
-                ? DateUtils.ConvertUtcMillisecondToLocalTime(expiration) : new DateTime();
-            CheckExpiration();
 
             CheckBookExist();
         }

@@ -336,7 +336,7 @@ namespace DE.Model.VO
 
         public void AddTagName(IntPtr handle)
         {
-            RMSDK_API.tag_setMetaData(handle, "DC.title", Encoding.UTF8.GetBytes(CreateTagHelper(TAG_NAME_PRIFEIX)));
+            RMSDK_API.tag_setMetaData(handle, "DC.title", Encoding.UTF8.GetBytes(CreateTagHelper(TAG_NAME_PRIFEIX) + "\0"));
         }
 
         public string GetNextTagName()
@@ -355,7 +355,7 @@ namespace DE.Model.VO
         {
             if (this.isValidTagName(name))
             {
-                RMSDK_API.tag_setMetaData(handle, "DC.title", Encoding.UTF8.GetBytes(name));
+                RMSDK_API.tag_setMetaData(handle, "DC.title", Encoding.UTF8.GetBytes(name + "\0"));
                 return true;
             }
             return false;

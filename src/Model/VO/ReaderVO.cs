@@ -464,7 +464,7 @@ namespace DE.Model.VO
 	    else
 	    {
 		// Non-library books pass ContentURL as UTF-8 bytes instead of as a string.
-		byte[] data = Encoding.UTF8.GetBytes(book.ContentURL);
+		byte[] data = Encoding.UTF8.GetBytes(book.ContentURL + "\0");
 
 		ret = RMSDK_API.reader_create(data, book.Type, ref handle, buffer, ref size);
 		if (size > (long)buffer.Length)

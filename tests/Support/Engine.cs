@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using DE.Model;
+using DE.Model.Events;
+using DE.Model.Utils;
+using DE.Model.VO;
+using Xunit;
+
+namespace DE.Tests.Support
+{
+    /// <summary>
+    /// The app's model over the engine stand-in (stubs/rmsdk_wrapper): the library is loaded once,
+    /// as at start-up, and books are written to a temporary folder in the stand-in's text form.
+    /// MainDataProxy is one instance for the whole run, so every test that touches it shares this
+    /// fixture and runs in the "engine" collection, one at a time.
+    /// </summary>
+    public class Engine : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "de-tests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// The app's internal class of native imports; looked up only after WpfStandIn is
+        /// installed, since loading the app's classes needs it.
+        /// </summary>
+        private static Type Api
+        {
+            get { return typeof(ModelUtils).Assembly.GetType("DE.Model.Utils.RMSDK_API"); }
+        }
+
+        public Engine()
+        {
+            // Installed before any method that names the model is compiled, as compiling it loads
+            // the WPF types of its fields.
+            WpfStandIn.Install();
+            Directory.CreateDirectory(folder);
+            LoadLibrary();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void LoadLibrary()
+        {
+            MainDataProxy proxy = MainDataProxy.Instance;
+            // The model raises these without a null check, as the main window always listens.
+            proxy.LibraryLoaded += (s, e) => { };
+            proxy.BookRecordAdded += (s, e) => { };
+            proxy.BookRecordRemoved += (s, e) => { };
+            proxy.TagAdded += (s, e) => { };
+            proxy.TagRemoved += (s, e) => { };
+            proxy.TagChanged += (s, e) => { };
+            Assert.True(proxy.LoadLibrary());
+        }
+
+        public DeviceLibraryVO Library
+        {
+            get { return MainDataProxy.Instance.ApplicationVO.CurrentDeviceLibrary; }
+        }
+
+        public string Folder
+        {
+            get { return folder; }
+        }
+
+        /// <summary>
+        /// Writes a book file of "key: value" lines and returns its URL.
+        /// </summary>
+        public string WriteBook(string name, params string[] lines)
+        {
+            string path = Path.Combine(folder, name);
+            File.WriteAllLines(path, lines);
+            return "file://" + path;
+        }
+
+        /// <summary>
+        /// Adds the book as the add-book dialog does and returns the record the library announced.
+        /// </summary>
+        public BookRecordVO AddBook(string name, params string[] lines)
+        {
+            BookRecordVO added = null;
+            EventHandler<BookRecordEventArgs> handler = (s, e) => added = e.BookRecord;
+            MainDataProxy.Instance.BookRecordAdded += handler;
+            try
+            {
+                Assert.True(MainDataProxy.Instance.AddBookRecord(Library, WriteBook(name, lines)));
+            }
+            finally
+            {
+                MainDataProxy.Instance.BookRecordAdded -= handler;
+            }
+            return added;
+        }
+
+        /// <summary>
+        /// Opens a reader on a library book through the app's own import, as ReaderVO.CreateReader
+        /// does (ReaderVO itself needs the Windows screen DPI).
+        /// </summary>
+        public static IntPtr OpenReader(BookRecordVO book)
+        {
+            MethodInfo create = Api.GetMethod("reader_create", new[] { typeof(string), typeof(RECORD_TYPE),
+                typeof(IntPtr).MakeByRefType(), typeof(byte[]), typeof(uint).MakeByRefType() });
+            object[] args = { book.ContentURL, book.Type, IntPtr.Zero, new byte[256], 256u };
+            Assert.Equal(RET_CODE.SUCCESS, create.Invoke(null, args));
+            return (IntPtr)args[2];
+        }
+
+        /// <summary>
+        /// Calls one of the app's native imports that has no overloads.
+        /// </summary>
+        public static object Call(string name, params object[] args)
+        {
+            return Api.GetMethod(name).Invoke(null, args);
+        }
+
+        public static string Bookmark(IntPtr location)
+        {
+            return ModelUtils.GetMutableString((byte[] buffer, ref uint size) =>
+            {
+                object[] args = { location, buffer, size };
+                Call("location_getBookmark", args);
+                size = (uint)args[2];
+            });
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [CollectionDefinition("engine")]
+    public class EngineCollection : ICollectionFixture<Engine>
+    {
+    }
+}
