@@ -11,6 +11,9 @@ using DE.Properties;
 
 namespace DE.Model.VO
 {
+    // Resources here means the project's string resources, not the namespace DE.Model.Resources.
+    using Resources = DE.Properties.Resources;
+
     /// <summary>
     /// Wraps one native library handle and caches its books and tags; book and tag lookups compare
     /// native handles against these cached lists only.
@@ -30,7 +33,7 @@ namespace DE.Model.VO
         /// and GenerateRecentReadBook fills at most this many.
         /// </summary>
         private static readonly int RECENT_READ_BOOK_COUNT = 4;
-        private static readonly string TAG_NAME_PRIFEIX = DE.Properties.Resources.STR_UNTITLEDBOOKSHELF;
+        private static readonly string TAG_NAME_PRIFEIX = Resources.STR_UNTITLEDBOOKSHELF;
         /// <summary>
         /// Prefix for generated tag IDs; CreateTagHelper numbers them from 1, e.g. "private:ub1",
         /// "private:ub2".
@@ -373,12 +376,12 @@ namespace DE.Model.VO
                     return false;
             }
 
-            if(name.Equals(DE.Properties.Resources.STR_ALLITEMS)||
-                name.Equals(DE.Properties.Resources.STR_NOTREAD)||
-                name.Equals(DE.Properties.Resources.STR_RECENTLYREAD)||
-                name.Equals(DE.Properties.Resources.STR_RECENTLYADDED)||
-                name.Equals(DE.Properties.Resources.STR_BORROWED)||
-                name.Equals(DE.Properties.Resources.STR_PURCHASED))
+            if(name.Equals(Resources.STR_ALLITEMS)||
+                name.Equals(Resources.STR_NOTREAD)||
+                name.Equals(Resources.STR_RECENTLYREAD)||
+                name.Equals(Resources.STR_RECENTLYADDED)||
+                name.Equals(Resources.STR_BORROWED)||
+                name.Equals(Resources.STR_PURCHASED))
                 return false;
             return true;
         }
