@@ -8,8 +8,8 @@ namespace DE.Tests
     public class ActivationRecordTests
     {
         private const string Record =
-            "<activationInfo xmlns:adept=\"http://ns.adobe.com/adept\">" +
-            "<credentials><user>urn:uuid:1</user><username method=\"AdobeID\">reader@example.org</username></credentials>" +
+            "<activationInfo xmlns:adept=\"urn:test:adept\">" +
+            "<credentials><user>urn:uuid:1</user><username method=\"AccountID\">reader@example.org</username></credentials>" +
             "<adept:credentials><adept:user>urn:uuid:2</adept:user><adept:username method=\"\">anon</adept:username></adept:credentials>" +
             "</activationInfo>";
 
@@ -21,7 +21,7 @@ namespace DE.Tests
             ActivationVO vo = Assert.Single(list);
             Assert.Equal("urn:uuid:1", vo.UserID);
             Assert.Equal("reader@example.org", vo.UserName);
-            Assert.Equal("AdobeID", vo.Method);
+            Assert.Equal("AccountID", vo.Method);
             Assert.False(vo.IsAnonymous);
         }
 

@@ -29,7 +29,7 @@ namespace DE.Tests
             StateCallBack callback = (state, handle, p1, p2) => states.Add(state);
             IntPtr workflow = drm.CreateActivationWorkflow(callback);
             drm.StartActivationWorkflow(workflow, ACTIVATION_WORKFLOWS.AW_ON_DEMAND);
-            UserAuth auth = new UserAuth { username = "reader@example.org", password = "secret", authprovider = "AdobeID" };
+            UserAuth auth = new UserAuth { username = "reader@example.org", password = "secret", authprovider = "AccountID" };
             IntPtr param1 = Marshal.AllocHGlobal(Marshal.SizeOf(auth));
             Marshal.StructureToPtr(auth, param1, false);
             drm.UpdateActivationWorkflow(workflow, ACTIVATION_USER_ACTION.AUA_NEXT, param1, IntPtr.Zero);
@@ -41,7 +41,7 @@ namespace DE.Tests
             Assert.Equal(new[] { ACTIVATION_STATE.AS_USER_PASSWORD, ACTIVATION_STATE.AS_SHOW_SUCCESS, ACTIVATION_STATE.AS_DONE }, states.ToArray());
             ActivationVO account = Assert.Single(drm.ActivationList);
             Assert.Equal("reader@example.org", account.UserName);
-            Assert.Equal("AdobeID", account.Method);
+            Assert.Equal("AccountID", account.Method);
 
             drm.Deactive();
 
