@@ -39,6 +39,11 @@ namespace DE.View
         public BookmarkFlag()
         { InitializeComponent(); }
 
+        protected override System.Windows.Automation.Peers.AutomationPeer OnCreateAutomationPeer()
+        {
+            return new DE.View.Automation.BookmarkButtonAutomationPeer(this);
+        }
+
         public void FlyIn()
         {
             Focusable = true;
