@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Text;
 using System.Windows.Media;
 using DE.Model.Resources;
 using DE.Model.Utils;
@@ -592,25 +591,15 @@ namespace DE.Model.VO
         }
 
         /// <summary>
-        /// ID of the fulfillment that brought the book; null when there is none.
+        /// ID of the fulfillment that brought the book, from its permissions; null when there is
+        /// none.
         /// </summary>
         public String FulfillmentID
         {
             get
             {
-                byte[] bytes = new byte[64];
-                uint size = (uint)bytes.Length;
-                RET_CODE ret = RMSDK_API.record_getLoanId(Handle, bytes, ref size);
-                if ((uint)bytes.Length < size)
-                {
-                    bytes = new byte[(int)size];
-                    ret = RMSDK_API.record_getLoanId(Handle, bytes, ref size);
-                }
-                if (ret == RET_CODE.SUCCESS && size > 1)
-                {
-                    return Encoding.UTF8.GetString(bytes, 0, (int)size - 1);
-                }
-                return null;
+                PermissionsVO permissions = getPermissions();
+                return permissions != null ? permissions.FulfillmentID : null;
             }
         }
 
