@@ -105,7 +105,11 @@ namespace DE.Model.Activation
                     {
                         // The account just activated becomes the default only when no default is
                         // set yet. Deactivate clears the default to empty so that this can happen
-                        // again.
+                        // again. Without a UserID (on demand), it is the ID of the new record for
+                        // the user name.
+                        if (UserID == null)
+                            foreach (ActivationVO act in DrmDataProxy.ActivationList)
+                                if (act.UserName == UserName) UserID = act.UserID;
                         if (FulfillmentWorkflow.getDefaultAccount() == string.Empty && UserID != null) FulfillmentWorkflow.setDefaultAccount(UserID);
                         CurrentActivationDialog.ShowActivationSuccDialog(UserName);
                     }

@@ -291,6 +291,8 @@ namespace DE.Model.Copy
                     break;
                 case COPY_STATE.CS_DONE:
                 case COPY_STATE.CS_SKIPPED:
+                case COPY_STATE.CS_CANCELLED:
+                case COPY_STATE.CS_LIBRARY_PARTITION_REMOVED:
                     // At the end of the batch, or when it is cancelled, accumulated errors are
                     // shown. With no errors the workflow is cleaned up at once.
                     if (MainWindow.Instance.copyBooks.Count < 2 || isCanceled)

@@ -163,6 +163,8 @@ namespace DE.View.Activation
                 DeviceUserPasswdDialog.UpdateUIStatus(type);
             }
 
+            DeviceUserPasswdDialog.LoadVendorList();
+
             //All of the dialogs switch to current dialog
             ChangeCurrentDialog(DeviceUserPasswdDialog);
         }

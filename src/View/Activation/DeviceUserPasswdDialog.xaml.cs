@@ -227,7 +227,7 @@ namespace DE.View.Activation
 
         public void Cancel(DeviceActivationWorkflow aw)
         {
-            aw.CloseActivationInfoWorkflow();
+            aw.Cancel();
         }
 
         public void GoBack(DeviceActivationWorkflow aw)

@@ -35,8 +35,7 @@ namespace DE.View.Copy
             if (CBForAll.IsChecked != null && (bool)CBForAll.IsChecked == false)
                 bForAll = false;
 
-            // When no radio button is checked, none of the three calls is made and Next leaves the
-            // workflow untouched.
+            // Skip is checked by default, so one of the three calls is always made.
             if (RBDuplicate.IsChecked != null && (bool)RBDuplicate.IsChecked)
                 cw.DuplicateCopy(bForAll);
             else if (RBReplace.IsChecked != null && (bool)RBReplace.IsChecked)

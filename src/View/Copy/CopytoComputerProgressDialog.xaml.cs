@@ -22,12 +22,13 @@ namespace DE.View.Copy
 
         }
         /// <summary>
-        /// Only sets the flag on the workflow; stopping the copy is left to whatever checks
-        /// isCanceled.
+        /// Flags the batch as cancelled, so the rest of the queue is dropped, and cancels the
+        /// native copy of this book.
         /// </summary>
         public void Cancel(CopyWorkflow cw)
         {
             cw.isCanceled = true;
+            cw.Cancel();
         }
         /// <summary>
         /// No Next step during the copy, so the Next button is hidden and its empty text is never
