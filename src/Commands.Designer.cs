@@ -85,6 +85,12 @@ namespace DE {
         public static RoutedUICommand DeviceAuthInfo { get; private set; }
         public static RoutedUICommand CopyToComputerDevice { get; private set; }
         public static RoutedUICommand GoToBookListView { get; private set; }
+        public static RoutedUICommand StartSpeaker { get; private set; }
+        public static RoutedUICommand ExitSpeaker { get; private set; }
+        public static RoutedUICommand PlaySpeaker { get; private set; }
+        public static RoutedUICommand PauseSpeaker { get; private set; }
+        public static RoutedUICommand IncSpeed { get; private set; }
+        public static RoutedUICommand DecSpeed { get; private set; }
         static Commands() {
             Commands.IncFontSize = new RoutedUICommand("IncFontSize", "IncFontSize", typeof(Commands));
             Commands.DecFontSize = new RoutedUICommand("DecFontSize", "DecFontSize", typeof(Commands));
@@ -163,6 +169,12 @@ namespace DE {
             Commands.DeviceAuthInfo = new RoutedUICommand("Device Authorization Info", "DeviceAuthInfo", typeof(CommandBinding));
             Commands.CopyToComputerDevice = new RoutedUICommand("Copy To Computer/Device", "CopyToComputerDevice", typeof(Commands));
             Commands.GoToBookListView = new RoutedUICommand("Go To Book List View", "GoToBookListView", typeof(Commands));
+            Commands.StartSpeaker = new RoutedUICommand("StartSpeaker", "StartSpeaker", typeof(Commands));
+            Commands.ExitSpeaker = new RoutedUICommand("ExitSpeaker", "ExitSpeaker", typeof(Commands));
+            Commands.PlaySpeaker = new RoutedUICommand("PlaySpeaker", "PlaySpeaker", typeof(Commands));
+            Commands.PauseSpeaker = new RoutedUICommand("PauseSpeaker", "PauseSpeaker", typeof(Commands));
+            Commands.IncSpeed = new RoutedUICommand("IncSpeed", "IncSpeed", typeof(Commands));
+            Commands.DecSpeed = new RoutedUICommand("DecSpeed", "DecSpeed", typeof(Commands));
         }
     }
 }

@@ -833,6 +833,22 @@ namespace DE.View
             }
         }
 
+        private void DisplaySinglePage_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            // Paging modes are kept for PDF only; both paging commands share this check.
+            e.CanExecute = this.IsPDF;
+        }
+
+        private void DisplaySinglePage_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            _readerDataProxy.SetPagingMode(PAGING_MODE.PM_HARD_PAGES);
+        }
+
+        private void DisplaySinglePageContinue_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            _readerDataProxy.SetPagingMode(PAGING_MODE.PM_SCROLL_PAGES);
+        }
+
         private void UpdatePDFOptionIcon()
         {
             if (this.ViewModel.IsActualSizeChecked)
@@ -1289,6 +1305,7 @@ namespace DE.View
             switch (_highContrastDetector.Status)
             {
                 case HIGH_CONTRAST_STATUS.NONE:
+                default:
                     dictionary.Source = new Uri("View\\Resources\\ReadingViewResourcesNormal.xaml", UriKind.Relative);
                     break;
                 case HIGH_CONTRAST_STATUS.BLACK:
@@ -1298,8 +1315,8 @@ namespace DE.View
                     dictionary.Source = new Uri("View\\Resources\\ReadingViewResourcesHCWhite.xaml", UriKind.Relative);
                     break;
             }
-            // This replaces the whole dictionary. The PDF option templates and the CursorGrab
-            // resource must exist in all three theme files.
+            // This replaces the whole dictionary; a custom theme (UNKNOW) takes the normal one. The
+            // PDF option templates and the CursorGrab resource must exist in all three theme files.
             this.Resources = dictionary;
 
             // Replacing the resource dictionary can reset the tab selection, so the remembered tab

@@ -127,10 +127,6 @@ namespace DE.View
         {
             PlayPauseResume();
         }
-        private void stopBtn_Click(object sender, RoutedEventArgs e)
-        {
-            Exit();
-        }
         #endregion
 
         #region private method

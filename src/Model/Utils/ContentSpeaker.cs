@@ -85,11 +85,12 @@ namespace DE.Model.Utils
             }
             currentState = SPEAKER_STATE.STATE_SPEAKING;
 
-            // Existing selection highlights are removed before reading begins.
+            // Existing selection highlights are removed before reading begins, from the last index
+            // down, since removing one moves the later ones down.
             int highlightCount = RMSDK_API.reader_getHighlightCount(reader_handle, HIGHLIGHT_TYPE.HT_SELECTION);
             if (highlightCount > 0)
             {
-                for (int i = 0; i < highlightCount; i++)
+                for (int i = highlightCount - 1; i >= 0; i--)
                 {
                     RMSDK_API.reader_removeHighlight(reader_handle, HIGHLIGHT_TYPE.HT_SELECTION, i);
                 }
@@ -99,7 +100,9 @@ namespace DE.Model.Utils
                 // the range is left as zero.
                 rangeBeginLoc = RMSDK_API.reader_getScreenBeginning( reader_handle ); ;
                 rangeEndLoc = IntPtr.Zero;
+            // lastLocation is released as reading moves on, so it takes a reference of its own.
             lastLocation = rangeBeginLoc;
+            RMSDK_API.location_addRef(lastLocation);
             it = RMSDK_API.reader_getContentIterator(reader_handle, rangeBeginLoc);
             read();
         }
@@ -174,6 +177,7 @@ namespace DE.Model.Utils
 
             //Release location
             if (lastLocation != IntPtr.Zero) RMSDK_API.location_release(lastLocation);
+            if (rangeBeginLoc != IntPtr.Zero) RMSDK_API.location_release(rangeBeginLoc);
             if (rangeEndLoc != IntPtr.Zero) RMSDK_API.location_release(rangeEndLoc);
             if (it != IntPtr.Zero) RMSDK_API.ci_release(it);
 
@@ -310,8 +314,14 @@ namespace DE.Model.Utils
             return ciret;
         }
 
+        /// <summary>
+        /// Replaces the active highlight with the spoken range; zero locations only remove it.
+        /// </summary>
         private void highlight( IntPtr lastLocation, IntPtr newLocation )
         {
+            RMSDK_API.reader_removeAllHighlights(reader_handle, HIGHLIGHT_TYPE.HT_ACTIVE);
+            if (lastLocation != IntPtr.Zero && newLocation != IntPtr.Zero)
+                RMSDK_API.reader_addHighlight(reader_handle, HIGHLIGHT_TYPE.HT_ACTIVE, lastLocation, newLocation);
         }
 
         private void navigeteToNewPage()

@@ -27,7 +27,8 @@ namespace DE.Model.VO
 
 	int _selectionHighlightIndex = -1;
 
-	uint _fontSize = 0;
+	// UNKNOWN until the first size is set, so that a saved SMALL (0) is still sent to the engine.
+	uint _fontSize = (uint)TEXT_SIZE.UNKNOWN;
 	bool _pageNumberVisible = false;
 	PAGING_MODE _pagingMode = PAGING_MODE.PM_SCROLL_PAGES;
 
@@ -853,7 +854,7 @@ namespace DE.Model.VO
 	    get { return _fontSize; }
 	    set
 	    {
-		// Non-EPUB books always stay at 0. The check also runs before the range clamp, so an
+		// Non-EPUB books always stay UNKNOWN. The check also runs before the range clamp, so an
 		// out-of-range value can still set it.
 		if (_fontSize == value || CurrentBook.Type != RECORD_TYPE.EPUB)
 		    return;
@@ -1077,8 +1078,9 @@ namespace DE.Model.VO
 		double width = this._readerSize.Width - 16;
 		double height = this._readerSize.Height - 16;
 
+		// Until the page size is measured it is 0, and the current zoom is kept.
 		bool good = height * this._currentPageSize.Width < width * this._currentPageSize.Height;
-		_zoomForFitPage.Value = good ?
+		_zoomForFitPage.Value = this._currentPageSize.Width == 0 || this._currentPageSize.Height == 0 ? Zoom : good ?
 		    height / this._currentPageSize.Height :
 		    width / this._currentPageSize.Width;
 
@@ -1091,8 +1093,8 @@ namespace DE.Model.VO
 	    get
 	    {
 		double width = this._readerSize.Width - 16;
-		// This is Infinity until ScrollPageBookSize is set, because the width is 0.
-		_zoomForFitWidth.Value = width / this._scrollPageBookSize.Width;
+		// Until ScrollPageBookSize is set its width is 0, and the current zoom is kept.
+		_zoomForFitWidth.Value = this._scrollPageBookSize.Width == 0 ? Zoom : width / this._scrollPageBookSize.Width;
 
 		return _zoomForFitWidth;
 	    }
