@@ -62,7 +62,8 @@ namespace DE.Tests
                 BookRecordVO book = engine.AddBook("recent" + i + ".epub", "text: page");
                 book.Close(new CloseBookArgs { lastReadBookmark = "#offset(0)", lastReadPageName = "1" });
                 urls[i] = book.ContentURL;
-                Thread.Sleep(5);
+                // Last-read times are kept to the second, so each book is closed in a second of its own.
+                Thread.Sleep(1001);
             }
 
             MainDataProxy.Instance.LoadLibrary();
