@@ -1,15 +1,22 @@
 /*
- * Test stand-in for the native engine rmsdk_wrapper.dll, which is not available. It implements
- * only the entry points that the tested paths of the app call (declarations: src/Model/Utils/
- * RMSDK_API.cs), worked out from those callers. All state is kept in memory for the process:
- * one library (partition 0) with its records, tags and private data, the computer's activation
- * record, rights read from the book file, and readers over a book's text.
+ * Stand-in for the native engine rmsdk_wrapper.dll, which can't be had: the app runs on it (on
+ * Windows built as rmsdk_wrapper.dll beside the exe, see README.md) and the tests load it. It has
+ * each entry point that the app calls (declarations: src/Model/Utils/RMSDK_API.cs), with the
+ * plainest behaviour its callers need. All state is kept in memory for the process: the
+ * computer's library (partition 0) with its records, tags and private data; when the environment
+ * variable DE_DEVICE_FOLDER names a folder, one removable device whose library holds the books of
+ * that folder; the computer's and the device's activation records; rights read from the book
+ * file; readers over a book's text. Copying puts a book's file into the other library's folder.
+ * Nothing is rendered, and every fulfilment is refused, as there is no fulfilment server.
  *
  * Books are plain text files of "key: value" lines, read when a record is added (licence) and
  * when its metadata is set:
  *   DC.title / DC.creator / DC.publisher: metadata      text: one page of the book's text
  *   fulfillment: purchased | borrowed                   loan: ID   user: ID   returnable: true
  *   right: display|excerpt|print|play [count=N] [resolution=DPI] [expires=UTC ms]
+ *   toc: PAGE TITLE  an entry of the table of contents (pages count from 1, as their names)
+ *   link: PAGE TARGET  one link on page PAGE to page TARGET
+ *   passhash: OPERATOR-URL CODE NAME  the book opens once drm_addPasshash was given that name and code
  * Strings cross as UTF-8; getters use the size protocol of ModelUtils.GetMutableString (capacity
  * in, needed length with terminator out, copied only when it fits). Messages go to the callback
  * set by rmsdk_setCallBack with MSG_TYPE codes, results are RET_CODE values.
@@ -21,6 +28,7 @@
 #include <strings.h>
 #include <sys/time.h>
 #include <unistd.h>
+#include <dirent.h>
 
 enum { SUCCESS, FAILED, RECORD_EXISTS };
 enum { LIBRARY_LOADED, LIBRARY_RECORD_ADDED, LIBRARY_RECORD_REMOVED, LIBRARY_TAG_ADDED = 14,
@@ -28,9 +36,17 @@ enum { LIBRARY_LOADED, LIBRARY_RECORD_ADDED, LIBRARY_RECORD_REMOVED, LIBRARY_TAG
 enum { FT_NONE, FT_PURCHASED, FT_BORROWED };
 enum { B_FALSE, B_TRUE };
 enum { AS_USER_PASSWORD = 3, AS_SHOW_SUCCESS = 6, AS_DONE, AS_FAILED };
-enum { AUA_NEXT, AUA_CANCEL };
+enum { AUA_NEXT, AUA_CANCEL }; /* every workflow's next and cancel actions have these values */
 enum { RIS_DONE, RIS_FAILED };
 enum { SF_MATCH_CASE = 1, SF_BACK = 2, SF_WRAP = 8 };
+enum { RT_EPUB, RT_PDF };
+enum { CS_PREPARE, CS_SHOW_FILE_DUPLICATION_OPTIONS, CS_SHOW_PROGRESS, CS_REPORT_ERROR, CS_DONE, CS_SKIPPED };
+enum { CDO_SKIP, CDO_REPLACE, CDO_DUPLICATE, CDO_NOT_DEFINED };
+enum { CE_FAILED_TO_READ_SRC_FILE = 1, CE_FAILED_TO_WRITE_DEST_FILE, CE_FAILED_TO_ADD_TARGET_LIBRARY };
+enum { DAS_AUTHORIZE_DEVICE_CHOOSE_ACCOUNT, DAS_SHOW_DEVICE_AUTHORIZING_PROGRESS, DAS_SHOW_DEVICE_AUTHORIZING_SUCCESS = 3,
+       DAS_DONE, DAS_FAILED, DAS_INPUT_USER_PASSWORD, DAS_SHOW_COMPUTER_DEVICE_AUTHORIZING_SUCCESS = 10 };
+enum { DAW_AUTHORIZE_DEVICE };
+enum { FS_REQUEST_ACSM_DATA, FS_SHOW_ERRORS = 5, FS_FAILED = 7 };
 #define PERMISSION_TYPES 4
 #define MAX_ITEMS 256
 
@@ -42,7 +58,8 @@ typedef void (*message_cb)(int msg, void *param1, void *param2);
 typedef void (*state_cb)(int state, void *handle, void *param1, void *param2);
 
 typedef struct kv { char *ns, *name, *value; struct kv *next; } kv;
-typedef struct { char *id; kv *meta; } tag;
+typedef struct library library;
+typedef struct { char *id; kv *meta; library *lib; } tag;
 typedef struct { int present, count; double resolution; long long expires; } right;
 typedef struct {
     char *url, *bookmark, *fulfillmentID, *userID;
@@ -53,7 +70,14 @@ typedef struct {
     right rights[PERMISSION_TYPES];
 } record;
 typedef struct { record *rec; } rights_handle;
-typedef struct { int placeholder; } library;
+/* A library: the computer's (folder NULL: the working folder) or the device's. */
+struct library {
+    record *records[MAX_ITEMS];
+    tag *tags[MAX_ITEMS];
+    int nrecords, ntags;
+    tag *purchasedTag, *borrowedTag;
+    char *folder;
+};
 
 /* Layouts of the app's RawPermission and UserAuth structs. */
 typedef struct {
@@ -66,18 +90,53 @@ typedef struct {
 } raw_permission;
 typedef struct { const char *username, *password, *authprovider; } user_auth;
 
-typedef struct { char *text; long length, pageStart[MAX_ITEMS + 1]; int pages; } reader;
+enum { RET_RECORD_CORE_PASSHASH_NOT_FOUND = 8, RET_RECORD_CORE_EXPIRED = 10 };
+enum { READER_REPORT_INTERNAL_NAVIGATION = 6, READER_REPORT_MOUSE_LOCATION_INFO };
+enum { HT_NONE, HIGHLIGHT_TYPES = 4 };
+enum { CI_SCREEN_NOT_END = 2, CI_SCREEN_END, CI_SCREEN_CROSS, CI_DOC_END };
+enum { NU_PIXEL };
+enum { PPD_LTR = 1 };
+enum { CT_DEFAULT = 3 };
+
+/* Layouts of the app's Matrix, PageDecoration and BoxRect structs. */
+typedef struct { double a, b, c, d, tx, ty; } matrix;
+typedef struct {
+    double pageGap, borderWidth, shadowWidth, shadowOffset;
+    unsigned pageBackgroundColor, shadowColor, borderColorTL, borderColorBR;
+} page_decoration;
+typedef struct { double xMin, xMax, yMin, yMax; } box;
+
+typedef struct { long start, end; unsigned color; } highlight;
+typedef struct {
+    char *text, *url, *passhash, *tocTitle[MAX_ITEMS];
+    long length, pageStart[MAX_ITEMS + 1];
+    int pages, page, ntoc, tocPage[MAX_ITEMS], nlinks, linkPage[MAX_ITEMS], linkTarget[MAX_ITEMS], nextLink;
+    int nhighlights[HIGHLIGHT_TYPES], pagingMode, pageNumbers, externalLinks;
+    unsigned fontSize, width, height;
+    double unitsPerInch, viewport[2];
+    highlight highlights[HIGHLIGHT_TYPES][MAX_ITEMS];
+    matrix env, nav;
+    page_decoration decoration;
+    record license; /* the book's own licence, read when no library holds it */
+} reader;
 typedef struct { reader *doc; long offset; int refs; } location;
-typedef struct { state_cb cb; int succeeded; } workflow;
+typedef struct { reader *doc; int index; } toc_item; /* index -1 is the root */
+typedef struct { int type, button, modifiers, x, y; } mouse_event;
+typedef struct { int pointer; const char *link, *tooltip; int highlightType, highlightIndex; } mouse_info;
+/* kind: the device activation workflow; rec, dst, tag: the book a copy waits to finish; choice:
+   the duplicate option chosen for all books; cancelled: no more books are copied. */
+typedef struct {
+    state_cb cb;
+    int succeeded, kind, choice, cancelled;
+    record *rec;
+    library *dst;
+    tag *tag;
+} workflow;
 
 static message_cb callback;
-static library lib;
-static record *records[MAX_ITEMS];
-static int nrecords;
-static tag *tags[MAX_ITEMS];
-static int ntags;
-static tag *purchasedTag, *borrowedTag;
-static char *activationRecord;
+static library lib, deviceLib;
+static library *libraries[] = { &lib, &deviceLib };
+static char *activationRecord, *deviceActivationRecord;
 static int activations;
 
 static long long now_ms(void)
@@ -195,11 +254,12 @@ static void remove_at(void **list, int *n, int i)
     (*n)--;
 }
 
-static tag *new_tag(const char *id)
+static tag *new_tag(library *l, const char *id)
 {
     tag *t = calloc(1, sizeof *t);
     t->id = strdup(id);
-    tags[ntags++] = t;
+    t->lib = l;
+    l->tags[l->ntags++] = t;
     return t;
 }
 
@@ -215,66 +275,148 @@ void rmsdk_setCallBack(message_cb cb) { callback = cb; }
 
 void de_getVersionInfo(char *buf, unsigned *size) { put("stand-in engine 1.0", buf, size); }
 
-/* ---- vendors: the stand-in knows none ---- */
-
-void *vendorID_create(void) { return calloc(1, sizeof(int)); }
-
-void vendorID_loadVendorList(void *handle, void (*success)(void *), void (*error)(void *, const char *))
+static void kv_free(kv *e)
 {
-    (void)error;
-    success(handle);
+    for (kv *next; e; e = next) {
+        next = e->next;
+        free(e->ns); free(e->name); free(e->value); free(e);
+    }
 }
 
-unsigned vendorID_getVendorCount(void *handle) { (void)handle; return 0; }
+/* Pass hashes given to drm_addPasshash, each as "operatorURL code name" like a passhash: line. */
+static char *passhashes[MAX_ITEMS];
+static int npasshashes;
+
+/* Frees the libraries with their records and tags, the activation records and the pass hashes. */
+void rmsdk_quit(void)
+{
+    for (int k = 0; k < 2; k++) {
+        library *l = libraries[k];
+        for (int i = 0; i < l->nrecords; i++) {
+            record *r = l->records[i];
+            free(r->url); free(r->bookmark); free(r->fulfillmentID); free(r->userID);
+            kv_free(r->meta); kv_free(r->priv); free(r);
+        }
+        for (int i = 0; i < l->ntags; i++) { free(l->tags[i]->id); kv_free(l->tags[i]->meta); free(l->tags[i]); }
+        free(l->folder);
+        memset(l, 0, sizeof *l);
+    }
+    free(activationRecord);
+    free(deviceActivationRecord);
+    activationRecord = deviceActivationRecord = NULL;
+    while (npasshashes) free(passhashes[--npasshashes]);
+}
+
+/* ---- vendors: once the list is loaded, one sign-in provider, the stand-in's own ---- */
+
+static const char *VENDOR_NODE = "urn:uuid:00000000-0000-0000-0000-000000000000";
+static int vendorItem;
+
+int *vendorID_create(void) { return calloc(1, sizeof(int)); }
+
+void vendorID_loadVendorList(int *loaded, void (*success)(void *), void (*error)(void *, const char *))
+{
+    (void)error;
+    *loaded = 1;
+    success(loaded);
+}
+
+int vendorID_isLoaded(int *loaded) { return *loaded; }
+
+unsigned vendorID_getVendorCount(int *loaded) { return *loaded ? 1 : 0; }
+
+void *vendorID_getVendorItem(int *loaded, unsigned index) { return *loaded && index == 0 ? &vendorItem : NULL; }
+
+void *vendorID_getVendorItemByUUID(int *loaded, const char *uuid)
+{
+    return *loaded && uuid && strcmp(uuid, VENDOR_NODE) == 0 ? &vendorItem : NULL;
+}
+
+void vendorItem_getMethod(void *item, char *buf, unsigned *size) { (void)item; put("AccountID", buf, size); }
+
+void vendorItem_getName(void *item, char *buf, unsigned *size) { (void)item; put("Account ID", buf, size); }
+
+void vendorItem_getNodeId(void *item, char *buf, unsigned *size) { (void)item; put(VENDOR_NODE, buf, size); }
 
 /* ---- library ---- */
+
+/* Gives the library its purchased and borrowed tags the first time it is loaded. */
+static void builtin_tags(library *l)
+{
+    if (!l->purchasedTag) {
+        l->purchasedTag = new_tag(l, "purchased");
+        l->borrowedTag = new_tag(l, "borrowed");
+    }
+}
 
 int library_load(unsigned partition, void **handle)
 {
     if (partition != 0) return FAILED;
-    if (!purchasedTag) {
-        purchasedTag = new_tag("purchased");
-        borrowedTag = new_tag("borrowed");
-    }
+    builtin_tags(&lib);
     *handle = &lib;
     notify(LIBRARY_LOADED, &lib, NULL);
     return SUCCESS;
 }
 
-/* The library's folder is the working folder, so its URL is "file:///" with an empty path (the
-   app drops that prefix to get a path). */
+/* A library's folder as a URL: the device's folder, or the computer's library's working folder,
+   "file:///" with an empty path (the app drops that prefix to get a path). */
+static void folder_url(library *l, char *buf, unsigned *size)
+{
+    char url[4096];
+    snprintf(url, sizeof url, "file://%s%s", l->folder && *l->folder != '/' ? "/" : "", l->folder ? l->folder : "/");
+    put(url, buf, size);
+}
+
 int library_getDocumentFolderURL(library *l, char *buf, unsigned *size)
 {
-    (void)l;
-    put("file:///", buf, size);
+    folder_url(l, buf, size);
     return 1;
 }
 
-unsigned library_getRecordsLength(library *l) { (void)l; return (unsigned)nrecords; }
+unsigned library_getRecordsLength(library *l) { return (unsigned)l->nrecords; }
 
-record *library_getRecord(library *l, unsigned i) { (void)l; return i < (unsigned)nrecords ? records[i] : NULL; }
+record *library_getRecord(library *l, unsigned i) { return i < (unsigned)l->nrecords ? l->records[i] : NULL; }
 
-int library_addRecord(library *l, const char *path, int type)
+/* Adds the book at path to l without a message; a purchased or borrowed book carries l's tag. */
+static int add_record(library *l, const char *path, int type, record **added)
 {
     char *url = strdup(path);
-    for (int i = 0; i < nrecords; i++)
-        if (strcmp(records[i]->url, url) == 0) { free(url); return RECORD_EXISTS; }
+    for (int i = 0; i < l->nrecords; i++)
+        if (strcmp(l->records[i]->url, url) == 0) { free(url); return RECORD_EXISTS; }
     record *r = calloc(1, sizeof *r);
     r->url = url;
     r->type = type;
     r->created = now_ms();
-    if (!read_book(url, license_line, r) || nrecords == MAX_ITEMS) { free(url); free(r); return FAILED; }
-    records[nrecords++] = r;
-    notify(LIBRARY_RECORD_ADDED, l, r);
+    if (!read_book(url, license_line, r) || l->nrecords == MAX_ITEMS) { free(url); free(r); return FAILED; }
+    if (r->fulfillment != FT_NONE) r->tags[r->ntags++] = r->fulfillment == FT_PURCHASED ? l->purchasedTag : l->borrowedTag;
+    l->records[l->nrecords++] = r;
+    *added = r;
     return SUCCESS;
+}
+
+int library_addRecord(library *l, const char *path, int type)
+{
+    record *r;
+    int ret = add_record(l, path, type, &r);
+    if (ret == SUCCESS) notify(LIBRARY_RECORD_ADDED, l, r);
+    return ret;
+}
+
+/* The record of the book at url, or NULL when no library holds it. */
+static record *record_for_url(const char *url)
+{
+    for (int k = 0; k < 2; k++)
+        for (int i = 0; i < libraries[k]->nrecords; i++)
+            if (strcmp(libraries[k]->records[i]->url, url) == 0) return libraries[k]->records[i];
+    return NULL;
 }
 
 /* Removed records are not freed, so their handles are never reused for a new record. */
 int library_removeRecord(library *l, record *r)
 {
-    int i = index_of((void **)records, nrecords, r);
+    int i = index_of((void **)l->records, l->nrecords, r);
     if (i < 0) return FAILED;
-    remove_at((void **)records, &nrecords, i);
+    remove_at((void **)l->records, &l->nrecords, i);
     notify(LIBRARY_RECORD_REMOVED, l, r);
     return SUCCESS;
 }
@@ -290,44 +432,43 @@ static int tagged_by(record *r, tag *t) { return index_of((void **)r->tags, r->n
 unsigned library_getRecordsLengthByTag(library *l, tag *t)
 {
     unsigned n = 0;
-    (void)l;
-    for (int i = 0; i < nrecords; i++) n += !t || tagged_by(records[i], t);
+    for (int i = 0; i < l->nrecords; i++) n += !t || tagged_by(l->records[i], t);
     return n;
 }
 
 record *library_getRecordByTag(library *l, unsigned index, tag *t)
 {
-    (void)l;
-    for (int i = 0; i < nrecords; i++)
-        if ((!t || tagged_by(records[i], t)) && index-- == 0) return records[i];
+    for (int i = 0; i < l->nrecords; i++)
+        if ((!t || tagged_by(l->records[i], t)) && index-- == 0) return l->records[i];
     return NULL;
 }
 
-unsigned library_getTagsLength(library *l) { (void)l; return (unsigned)ntags; }
+unsigned library_getTagsLength(library *l) { return (unsigned)l->ntags; }
 
-tag *library_getTag(library *l, unsigned i) { (void)l; return i < (unsigned)ntags ? tags[i] : NULL; }
+tag *library_getTag(library *l, unsigned i) { return i < (unsigned)l->ntags ? l->tags[i] : NULL; }
 
-tag *library_getPurchasedTag(library *l) { (void)l; return purchasedTag; }
+tag *library_getPurchasedTag(library *l) { return l->purchasedTag; }
 
-tag *library_getBorrowedTag(library *l) { (void)l; return borrowedTag; }
+tag *library_getBorrowedTag(library *l) { return l->borrowedTag; }
 
 int library_addTag(library *l, const char *id)
 {
-    for (int i = 0; i < ntags; i++) if (strcmp(tags[i]->id, id) == 0) return RECORD_EXISTS;
-    if (ntags == MAX_ITEMS) return FAILED;
-    notify(LIBRARY_TAG_ADDED, l, new_tag(id));
+    for (int i = 0; i < l->ntags; i++) if (strcmp(l->tags[i]->id, id) == 0) return RECORD_EXISTS;
+    if (l->ntags == MAX_ITEMS) return FAILED;
+    notify(LIBRARY_TAG_ADDED, l, new_tag(l, id));
     return SUCCESS;
 }
 
 int library_removeTag(library *l, tag *t)
 {
-    int i = index_of((void **)tags, ntags, t);
-    if (i < 0 || t == purchasedTag || t == borrowedTag) return FAILED;
-    for (int j = 0; j < nrecords; j++) {
-        int k = index_of((void **)records[j]->tags, records[j]->ntags, t);
-        if (k >= 0) remove_at((void **)records[j]->tags, &records[j]->ntags, k);
+    int i = index_of((void **)l->tags, l->ntags, t);
+    if (i < 0 || t == l->purchasedTag || t == l->borrowedTag) return FAILED;
+    for (int j = 0; j < l->nrecords; j++) {
+        record *r = l->records[j];
+        int k = index_of((void **)r->tags, r->ntags, t);
+        if (k >= 0) remove_at((void **)r->tags, &r->ntags, k);
     }
-    remove_at((void **)tags, &ntags, i);
+    remove_at((void **)l->tags, &l->ntags, i);
     notify(LIBRARY_TAG_REMOVED, l, t);
     return SUCCESS;
 }
@@ -372,6 +513,15 @@ void record_getAnnotationURL(record *r, char *buf, unsigned *size)
 
 void record_annotationChangeNotify(record *r) { r->annotationChanges++; }
 
+/* There are no thumbnails: the app shows its generic one. */
+int record_createThumbnail(record *r, int type, int width, int height, double fontSize)
+{
+    (void)r; (void)type; (void)width; (void)height; (void)fontSize;
+    return FAILED;
+}
+
+void record_getThumbnailURL(record *r, char *buf, unsigned *size) { (void)r; put("", buf, size); }
+
 void record_addTag(record *r, tag *t)
 {
     if (!tagged_by(r, t) && r->ntags < MAX_ITEMS) r->tags[r->ntags++] = t;
@@ -387,9 +537,10 @@ unsigned record_getTagsLength(record *r) { return (unsigned)r->ntags; }
 
 tag *record_getTag(record *r, unsigned i) { return i < (unsigned)r->ntags ? r->tags[i] : NULL; }
 
+/* With addTag the record also gets the purchased or borrowed tag passed in. */
 int record_getFulfillmentType(record *r, tag *purchased, tag *borrowed, int addTag)
 {
-    (void)purchased; (void)borrowed; (void)addTag;
+    if (addTag && r->fulfillment != FT_NONE) record_addTag(r, r->fulfillment == FT_PURCHASED ? purchased : borrowed);
     return r->fulfillment;
 }
 
@@ -411,7 +562,7 @@ void tag_getMetadata(tag *t, const char *key, char *buf, unsigned *size) { put(k
 void tag_setMetaData(tag *t, const char *key, const char *value)
 {
     kv_set(&t->meta, "", key, value);
-    notify(LIBRARY_TAG_CHANGED, &lib, t);
+    notify(LIBRARY_TAG_CHANGED, t->lib, t);
 }
 
 /* ---- rights ---- */
@@ -516,36 +667,318 @@ static void xml_escaped(char *out, size_t cap, const char *s)
     out[n] = 0;
 }
 
-/* Next with credentials activates the computer for that user (there is no server to ask, so any
-   non-empty user name is taken); Next after success ends the workflow, Cancel fails it. */
-void activations_updateState(workflow *w, int action, user_auth *auth, void *param2)
+/* A new activation record for the user of auth (there is no server to ask, so any non-empty user
+   name is taken), or NULL without one. */
+static char *activation_record(user_auth *auth)
 {
-    (void)param2;
-    if (action == AUA_CANCEL) { w->cb(AS_FAILED, w, NULL, NULL); return; }
-    if (action != AUA_NEXT) return;
-    if (w->succeeded) { w->cb(AS_DONE, w, NULL, NULL); return; }
-    if (!auth || !auth->username || !*auth->username) {
-        w->cb(AS_USER_PASSWORD, w, NULL, NULL);
-        return;
-    }
+    if (!auth || !auth->username || !*auth->username) return NULL;
     char name[512], method[128], xml[1024];
     xml_escaped(name, sizeof name, auth->username);
     xml_escaped(method, sizeof method, auth->authprovider);
     snprintf(xml, sizeof xml, "<activationInfo><credentials><user>urn:uuid:00000000-0000-0000-0000-%012d</user>"
              "<username method=\"%s\">%s</username></credentials></activationInfo>", ++activations, method, name);
+    return strdup(xml);
+}
+
+/* Next with credentials activates the computer for that user; Next after success ends the
+   workflow, Cancel fails it. */
+void activations_updateState(workflow *w, int action, user_auth *auth, void *param2)
+{
+    char *record;
+    (void)param2;
+    if (action == AUA_CANCEL) { w->cb(AS_FAILED, w, NULL, NULL); return; }
+    if (action != AUA_NEXT) return;
+    if (w->succeeded) { w->cb(AS_DONE, w, NULL, NULL); return; }
+    if (!(record = activation_record(auth))) {
+        w->cb(AS_USER_PASSWORD, w, NULL, NULL);
+        return;
+    }
     free(activationRecord);
-    activationRecord = strdup(xml);
+    activationRecord = record;
     w->succeeded = 1;
     w->cb(AS_SHOW_SUCCESS, w, NULL, NULL);
 }
 
 void activations_releaseWorkflow(workflow *w) { free(w); }
 
+/* ---- device activation: as the computer's, into the device's own record ---- */
+
+int activations_getDeviceActivationRecord(void *device, char *buf, unsigned *size)
+{
+    (void)device;
+    put(deviceActivationRecord, buf, size);
+    return SUCCESS;
+}
+
+int activations_eraseDeviceActivations(void *device)
+{
+    (void)device;
+    free(deviceActivationRecord);
+    deviceActivationRecord = NULL;
+    return SUCCESS;
+}
+
+workflow *activations_createDeviceWorkflow(void *device, state_cb cb) { (void)device; return returnItem_createWorkflow(cb); }
+
+/* Authorizing the device alone asks for one of the computer's accounts, authorizing it with the
+   computer for a user. */
+void activations_startWorkflowForDevice(workflow *w, int kind)
+{
+    w->kind = kind;
+    w->cb(kind == DAW_AUTHORIZE_DEVICE ? DAS_AUTHORIZE_DEVICE_CHOOSE_ACCOUNT : DAS_INPUT_USER_PASSWORD, w, NULL, NULL);
+}
+
+/* Next with the chosen account gives the device the computer's record (the stand-in's computer
+   holds one account); Next with credentials activates the computer and the device for that user.
+   Next after success ends the workflow, Cancel fails it. */
+void activations_updateStateForDevice(workflow *w, int action, void *param1, void *param2)
+{
+    int alone = w->kind == DAW_AUTHORIZE_DEVICE;
+    (void)param2;
+    if (action == AUA_CANCEL) { w->cb(DAS_FAILED, w, NULL, NULL); return; }
+    if (action != AUA_NEXT) return;
+    if (w->succeeded) { w->cb(DAS_DONE, w, NULL, NULL); return; }
+    char *record = alone ? (param1 && activationRecord ? strdup(activationRecord) : NULL) : activation_record(param1);
+    if (!record) {
+        w->cb(alone ? DAS_AUTHORIZE_DEVICE_CHOOSE_ACCOUNT : DAS_INPUT_USER_PASSWORD, w, NULL, NULL);
+        return;
+    }
+    if (!alone) {
+        free(activationRecord);
+        activationRecord = strdup(record);
+    }
+    free(deviceActivationRecord);
+    deviceActivationRecord = record;
+    w->succeeded = 1;
+    if (alone) w->cb(DAS_SHOW_DEVICE_AUTHORIZING_PROGRESS, w, NULL, NULL);
+    w->cb(alone ? DAS_SHOW_DEVICE_AUTHORIZING_SUCCESS : DAS_SHOW_COMPUTER_DEVICE_AUTHORIZING_SUCCESS, w, NULL, NULL);
+}
+
+void activations_releaseDeviceWorkflow(workflow *w) { free(w); }
+
+/* ---- devices: with DE_DEVICE_FOLDER naming a folder, one removable provider with one device
+   and one partition, whose library holds the books in that folder ---- */
+
+static int provider, device, partition;
+
+void *deviceProvider_getProvider(unsigned index)
+{
+    const char *folder = getenv("DE_DEVICE_FOLDER");
+    if (index != 0 || !folder || !*folder) return NULL;
+    if (!deviceLib.folder) deviceLib.folder = strdup(folder);
+    return &provider;
+}
+
+void deviceProvider_getIdentifier(void *p, char *buf, unsigned *size) { (void)p; put("removable", buf, size); }
+
+void *deviceProvider_getDevice(void *p, unsigned index) { (void)p; return index == 0 ? &device : NULL; }
+
+/* Unmounting is only asked for on exit; it answers whether rootURL is the device's. */
+int deviceProvider_unmountRemovablePartition(const char *rootURL)
+{
+    char url[4096];
+    unsigned size = sizeof url;
+    folder_url(&deviceLib, url, &size);
+    return deviceLib.folder && strcmp(rootURL, url) == 0;
+}
+
+void *device_getProvider(void *d) { (void)d; return &provider; }
+
+void device_getDeviceName(void *d, char *buf, unsigned *size) { (void)d; put("Device folder", buf, size); }
+
+void device_getDeviceType(void *d, char *buf, unsigned *size) { (void)d; put("mobile", buf, size); }
+
+void *device_getPartition(void *d, unsigned index) { (void)d; return index == 0 ? &partition : NULL; }
+
+void *partition_getDevice(void *p) { (void)p; return &device; }
+
+void partition_getPartitionName(void *p, char *buf, unsigned *size) { (void)p; put("", buf, size); }
+
+void partition_getPartitionType(void *p, char *buf, unsigned *size) { (void)p; put("removable", buf, size); }
+
+void partition_getRootURL(void *p, char *buf, unsigned *size) { (void)p; folder_url(&deviceLib, buf, size); }
+
+/* The path of name in the library's folder, as "stem(n).ext" for n > 0. */
+static void library_path(library *l, const char *name, int n, char *out, size_t cap)
+{
+    const char *dot = strrchr(name, '.');
+    char number[16] = "";
+    if (n) snprintf(number, sizeof number, "(%d)", n);
+    snprintf(out, cap, "%s%s%.*s%s%s", l->folder ? l->folder : "", l->folder ? "/" : "",
+             dot ? (int)(dot - name) : (int)strlen(name), name, number, dot ? dot : "");
+}
+
+/* Loads the books of the device's folder the first time, without messages: a LIBRARY_LOADED
+   would be taken for the computer's library (MainDataProxy.RMSDKCallBack). */
+library *partition_loadLibrary(void *p)
+{
+    DIR *dir;
+    struct dirent *e;
+    (void)p;
+    if (deviceLib.purchasedTag) return &deviceLib;
+    builtin_tags(&deviceLib);
+    if (!(dir = opendir(deviceLib.folder))) return &deviceLib;
+    while ((e = readdir(dir))) {
+        const char *dot = strrchr(e->d_name, '.');
+        char path[4096];
+        record *r;
+        if (!dot || (strcasecmp(dot, ".epub") != 0 && strcasecmp(dot, ".pdf") != 0)) continue;
+        int type = strcasecmp(dot, ".pdf") == 0 ? RT_PDF : RT_EPUB;
+        library_path(&deviceLib, e->d_name, 0, path, sizeof path);
+        if (add_record(&deviceLib, path, type, &r) == SUCCESS) record_setMetaData(r, type);
+    }
+    closedir(dir);
+    return &deviceLib;
+}
+
+/* ---- copy: a book's file into the destination library's folder and onto its list ---- */
+
+static const char *COPY_ERRORS[] = { "", "E_IO_CANNOT_READ cannot read the book's file",
+    "E_IO_CANNOT_WRITE cannot write into the library's folder", "E_LIB_ADD_FAILED the library refused the book" };
+
+workflow *copy_createWorkflow(state_cb cb)
+{
+    workflow *w = returnItem_createWorkflow(cb);
+    w->choice = CDO_NOT_DEFINED;
+    return w;
+}
+
+void copy_releaseWorkflow(workflow *w) { free(w); }
+
+/* 0, or the COPY_ERROR of a failed copy; a file copied onto itself is left as it is. */
+static int copy_file(const char *from, const char *to)
+{
+    char buf[4096];
+    size_t n;
+    int ok = 1;
+    FILE *in, *out;
+    if (strcmp(from, to) == 0) return 0;
+    if (!(in = fopen(from, "rb"))) return CE_FAILED_TO_READ_SRC_FILE;
+    if (!(out = fopen(to, "wb"))) { fclose(in); return CE_FAILED_TO_WRITE_DEST_FILE; }
+    while ((n = fread(buf, 1, sizeof buf, in)) > 0) ok &= fwrite(buf, 1, n, out) == n;
+    fclose(in);
+    ok &= fclose(out) == 0;
+    return ok ? 0 : CE_FAILED_TO_WRITE_DEST_FILE;
+}
+
+/* Ends the waiting book with choice: skipped (also when cancelled), or copied over a file of its
+   name or beside it and added to the library. Its last message may release w. */
+static void copy_finish(workflow *w, int choice)
+{
+    record *src = w->rec, *r;
+    const char *from = url_path(src->url), *name = from;
+    char path[4096];
+    double progress = 1;
+    int error = 0, n = 0;
+    w->rec = NULL;
+    if (w->cancelled || (choice != CDO_REPLACE && choice != CDO_DUPLICATE)) { w->cb(CS_SKIPPED, w, NULL, NULL); return; }
+    for (const char *c = from; *c; c++) if (*c == '/' || *c == '\\') name = c + 1;
+    do library_path(w->dst, name, n++, path, sizeof path);
+    while (choice == CDO_DUPLICATE && access(path, F_OK) == 0);
+    if (!(error = copy_file(from, path))) {
+        w->cb(CS_SHOW_PROGRESS, w, &progress, NULL);
+        int ret = add_record(w->dst, path, src->type, &r);
+        if (ret == FAILED) error = CE_FAILED_TO_ADD_TARGET_LIBRARY;
+        else if (ret == SUCCESS) {
+            if (w->tag) record_addTag(r, w->tag);
+            notify(LIBRARY_RECORD_ADDED, w->dst, r);
+        }
+    }
+    if (error) w->cb(CS_REPORT_ERROR, w, &error, (void *)COPY_ERRORS[error]);
+    else w->cb(CS_DONE, w, NULL, NULL);
+}
+
+/* Copies at once, unless the destination holds a file of the book's name and no choice was made
+   for all books: then it asks and waits for copy_updateState. */
+void copy_start(workflow *w, record *src, library *dst, tag *t)
+{
+    char path[4096];
+    const char *name = url_path(src->url);
+    w->rec = src;
+    w->dst = dst;
+    w->tag = t;
+    w->cb(CS_PREPARE, w, NULL, NULL);
+    for (const char *c = name; *c; c++) if (*c == '/' || *c == '\\') name = c + 1;
+    library_path(dst, name, 0, path, sizeof path);
+    if (w->cancelled || access(path, F_OK) != 0) copy_finish(w, CDO_REPLACE);
+    else if (w->choice != CDO_NOT_DEFINED) copy_finish(w, w->choice);
+    else w->cb(CS_SHOW_FILE_DUPLICATION_OPTIONS, w, NULL, NULL);
+}
+
+/* Next answers the duplication question with the option in param1 (for all books when param2
+   is non-zero); Cancel skips a waiting book and every later one. */
+void copy_updateState(workflow *w, int action, int *option, int *forAll)
+{
+    if (action == AUA_CANCEL) w->cancelled = 1;
+    if (!w->rec) return;
+    if (action == AUA_NEXT && option && forAll && *forAll) w->choice = *option;
+    copy_finish(w, action == AUA_NEXT && option ? *option : CDO_SKIP);
+}
+
+/* ---- fulfilment: there is no fulfilment server, so every fulfilment is refused ---- */
+
+workflow *fulfillment_createWorkflow(state_cb cb) { return returnItem_createWorkflow(cb); }
+
+void fulfillment_releaseWorkflow(workflow *w) { free(w); }
+
+void fulfillment_startWorkflow(workflow *w, int kind)
+{
+    (void)kind;
+    w->cb(FS_REQUEST_ACSM_DATA, w, NULL, NULL);
+}
+
+/* Next hands the .acsm file's name (UTF-16) and the account; the file is read and then refused.
+   FS_SHOW_ERRORS is the last message: the app releases the workflow on it. */
+void fulfillment_updateState(workflow *w, int action, unsigned short *acsm, void *account)
+{
+    char path[4096];
+    size_t n = 0;
+    FILE *f;
+    (void)account;
+    if (action == AUA_CANCEL) { w->cb(FS_FAILED, w, NULL, NULL); return; }
+    if (action != AUA_NEXT || !acsm) return;
+    for (; *acsm && n + 5 < sizeof path; acsm++) {  /* to UTF-8 */
+        unsigned c = *acsm;
+        if (c >= 0xD800 && c < 0xDC00 && acsm[1] >= 0xDC00 && acsm[1] < 0xE000) c = 0x10000 + ((c - 0xD800) << 10) + (*++acsm - 0xDC00);
+        int extra = c < 0x80 ? 0 : c < 0x800 ? 1 : c < 0x10000 ? 2 : 3;
+        path[n++] = (char)(extra ? ((0xF0 << (3 - extra)) & 0xFF) | (c >> 6 * extra) : c);
+        while (extra--) path[n++] = (char)(0x80 | ((c >> 6 * extra) & 0x3F));
+    }
+    path[n] = 0;
+    if (!(f = fopen(path, "r"))) {
+        w->cb(FS_SHOW_ERRORS, w, (void *)"E_IO_FILE_NOT_FOUND cannot read the .acsm file", NULL);
+        return;
+    }
+    fclose(f);
+    w->cb(FS_SHOW_ERRORS, w, (void *)"E_ADEPT_NETWORK no fulfilment server is reachable from the stand-in engine", NULL);
+}
+
+/* No item is ever fulfilled, so it has no metadata. */
+void fulfillment_getFulfillmentItemMetadata(workflow *w, unsigned index, const char *key, char *buf, unsigned *size)
+{
+    (void)w; (void)index; (void)key;
+    put("", buf, size);
+}
+
 /* ---- readers and locations: a book's "text:" lines are its pages ---- */
+
+
+static int passhash_added(const char *line)
+{
+    for (int i = 0; i < npasshashes; i++) if (strcmp(passhashes[i], line) == 0) return 1;
+    return 0;
+}
 
 static void text_line(char *key, char *value, void *ctx)
 {
     reader *d = ctx;
+    int title;
+    if (strcmp(key, "toc") == 0 && d->ntoc < MAX_ITEMS && sscanf(value, "%d %n", &d->tocPage[d->ntoc], &title) == 1)
+        d->tocTitle[d->ntoc++] = strdup(value + title);
+    else if (strcmp(key, "link") == 0 && d->nlinks < MAX_ITEMS &&
+             sscanf(value, "%d %d", &d->linkPage[d->nlinks], &d->linkTarget[d->nlinks]) == 2)
+        d->nlinks++;
+    else if (strcmp(key, "passhash") == 0) d->passhash = strdup(value);
     if (strcmp(key, "text") != 0 || d->pages == MAX_ITEMS) return;
     size_t n = strlen(value);
     d->text = realloc(d->text, (size_t)d->length + n + 2);
@@ -557,21 +990,52 @@ static void text_line(char *key, char *value, void *ctx)
     d->pageStart[d->pages] = d->length;
 }
 
+void reader_close(reader *d)
+{
+    for (int i = 0; i < d->ntoc; i++) free(d->tocTitle[i]);
+    kv_free(d->license.priv);
+    free(d->license.fulfillmentID);
+    free(d->license.userID);
+    free(d->passhash);
+    free(d->url);
+    free(d->text);
+    free(d);
+}
+
+/* The licence is checked as the engine does: a display right past its expiry, or a passhash: line
+   whose name and code drm_addPasshash was not given, keeps the book closed. */
 int reader_create(const char *url, int type, reader **handle, char *error, unsigned *size)
 {
+    char message[600] = "";
+    int ret = SUCCESS;
     (void)type;
     reader *d = calloc(1, sizeof *d);
+    d->text = strdup("");
     if (!read_book(url, text_line, d)) {
-        free(d);
+        reader_close(d);
         put("E_IO_FILE_NOT_FOUND cannot open the book", error, size);
         return FAILED;
     }
+    record *r = record_for_url(url);
+    if (!r) read_book(url, license_line, r = &d->license);
+    if (r->rights[0].expires && r->rights[0].expires < now_ms()) {
+        ret = RET_RECORD_CORE_EXPIRED;
+        strcpy(message, "E_LICENSE_EXPIRED the display right has expired");
+    } else if (d->passhash && !passhash_added(d->passhash)) {
+        ret = RET_RECORD_CORE_PASSHASH_NOT_FOUND;
+        snprintf(message, sizeof message, "E_PASSHASH_NOT_FOUND %.*s", (int)strcspn(d->passhash, " "), d->passhash);
+    }
+    put(message, error, size);
+    if (ret != SUCCESS) {
+        reader_close(d);
+        return ret;
+    }
+    d->url = strdup(url);
+    d->unitsPerInch = 96;
+    d->env.a = d->env.d = d->nav.a = d->nav.d = 1;
     *handle = d;
-    put("", error, size);
     return SUCCESS;
 }
-
-void reader_close(reader *d) { free(d->text); free(d); }
 
 static location *new_location(reader *d, long offset)
 {
@@ -653,4 +1117,389 @@ int reader_findText(reader *d, location *start, location *end, int flags, const 
     *hitStart = new_location(d, at);
     *hitEnd = new_location(d, at + n);
     return 1;
+}
+
+/* Copies the book's text from..to (nothing when to is before from) into buf, as put does. */
+static void put_text(reader *d, long from, long to, char *buf, unsigned *size)
+{
+    unsigned n = to > from ? (unsigned)(to - from) + 1 : 1;
+    if (buf && *size >= n) {
+        memcpy(buf, d->text + from, n - 1);
+        buf[n - 1] = 0;
+    }
+    *size = n;
+}
+
+/* The screen shows one page; going to another is reported as a navigation inside the book. */
+static void go_to_page(reader *d, int page)
+{
+    d->page = page >= d->pages ? d->pages - 1 : page;
+    if (d->page < 0) d->page = 0;
+    notify(READER_REPORT_INTERNAL_NAVIGATION, d, NULL);
+}
+
+static void go_to_offset(reader *d, long offset)
+{
+    location *l = new_location(d, offset);
+    go_to_page(d, (int)location_getPagePosition(l));
+    location_release(l);
+}
+
+int reader_isValid(reader *d) { return d != NULL; }
+
+/* Books here have no password of their own (a pass hash is checked by reader_create). */
+int reader_isPasswordProtected(reader *d) { (void)d; return 0; }
+
+unsigned reader_getPageCount(reader *d) { return (unsigned)d->pages; }
+
+double reader_getUnitsPerInch(reader *d) { return d->unitsPerInch; }
+
+void reader_setUnitsPerInch(reader *d, double unitsPerInch) { d->unitsPerInch = unitsPerInch; }
+
+int reader_getNaturalUnit(reader *d) { (void)d; return NU_PIXEL; }
+
+/* A page is a US Letter sheet at 96 units per inch. */
+void reader_getNaturalSize(reader *d, double *width, double *height)
+{
+    (void)d;
+    *width = 8.5 * 96;
+    *height = 11 * 96;
+}
+
+void reader_resize(reader *d, unsigned width, unsigned height)
+{
+    d->width = width;
+    d->height = height;
+}
+
+/* Nothing is rendered: the buffer's pixels (three bytes each) are made white. */
+void reader_paint(reader *d, int x, int y, unsigned width, unsigned height, unsigned char *buffer, unsigned color)
+{
+    (void)d; (void)x; (void)y; (void)color;
+    memset(buffer, 0xFF, (size_t)width * height * 3);
+}
+
+void reader_paintRange(reader *d, int x, int y, unsigned width, unsigned height, unsigned char *buffer, unsigned color,
+                       location *start, location *end)
+{
+    (void)start; (void)end;
+    reader_paint(d, x, y, width, height, buffer, color);
+}
+
+int reader_prevPage(reader *d)
+{
+    if (d->page == 0) return 0;
+    go_to_page(d, d->page - 1);
+    return 1;
+}
+
+int reader_nextPage(reader *d)
+{
+    if (d->page + 1 >= d->pages) return 0;
+    go_to_page(d, d->page + 1);
+    return 1;
+}
+
+double reader_getCurrentPagePosition(reader *d) { return d->page; }
+
+/* Pages are named "1".."n"; a position outside the book has no name, an unknown name position -1. */
+void reader_getPageNameByPosition(reader *d, double position, char *buf, unsigned *size)
+{
+    char name[16] = "";
+    if (position >= 0 && position < d->pages) snprintf(name, sizeof name, "%d", (int)position + 1);
+    put(name, buf, size);
+}
+
+double reader_getPagePositionByPageName(reader *d, const char *name)
+{
+    int page = atoi(name);
+    return page >= 1 && page <= d->pages ? page - 1 : -1;
+}
+
+void reader_navigateToPagePosition(reader *d, double position) { go_to_page(d, (int)position); }
+
+int reader_isAtBeginning(reader *d) { return d->page == 0; }
+
+int reader_isAtEnd(reader *d) { return d->page >= d->pages - 1; }
+
+location *reader_getScreenBeginning(reader *d) { return new_location(d, d->pageStart[d->page]); }
+
+location *reader_getScreenEnd(reader *d) { return new_location(d, d->pageStart[d->page + 1]); }
+
+location *reader_getDocEnd(reader *d) { return new_location(d, d->length); }
+
+void reader_getBookmarkByPosition(reader *d, double position, char *buf, unsigned *size)
+{
+    location *l = reader_getLocationByPosition(d, position);
+    location_getBookmark(l, buf, size);
+    location_release(l);
+}
+
+void reader_navigateToBookmark(reader *d, const char *bookmark)
+{
+    location *l = reader_getLocationByBookmark(d, bookmark);
+    if (l) go_to_offset(d, l->offset);
+    location_release(l);
+}
+
+/* Nothing is under the pointer. */
+location *reader_hitTest(reader *d, double x, double y, int flags)
+{
+    (void)d; (void)x; (void)y; (void)flags;
+    return NULL;
+}
+
+/* Highlights are kept per reader and type; an index is the place in its type's list. */
+static highlight *highlight_at(reader *d, int type, int index)
+{
+    return type >= 0 && type < HIGHLIGHT_TYPES && index >= 0 && index < d->nhighlights[type] ? &d->highlights[type][index] : NULL;
+}
+
+int reader_addHighlight(reader *d, int type, location *start, location *end)
+{
+    if (type < 0 || type >= HIGHLIGHT_TYPES || !start || !end || d->nhighlights[type] == MAX_ITEMS) return -1;
+    d->highlights[type][d->nhighlights[type]] = (highlight){ start->offset, end->offset, 0 };
+    return d->nhighlights[type]++;
+}
+
+void reader_removeHighlight(reader *d, int type, int index)
+{
+    highlight *h = highlight_at(d, type, index);
+    if (h) memmove(h, h + 1, (size_t)(--d->nhighlights[type] - index) * sizeof *h);
+}
+
+void reader_removeAllHighlights(reader *d, int type)
+{
+    if (type >= 0 && type < HIGHLIGHT_TYPES) d->nhighlights[type] = 0;
+}
+
+void reader_getHighlightRange(reader *d, int type, int index, location **start, location **end)
+{
+    highlight *h = highlight_at(d, type, index);
+    *start = h ? new_location(d, h->start) : NULL;
+    *end = h ? new_location(d, h->end) : NULL;
+}
+
+int reader_getHighlightCount(reader *d, int type) { return type >= 0 && type < HIGHLIGHT_TYPES ? d->nhighlights[type] : 0; }
+
+void reader_setHighlightColor(reader *d, int type, int index, unsigned color)
+{
+    highlight *h = highlight_at(d, type, index);
+    if (h) h->color = color;
+}
+
+void reader_navigateToHighlight(reader *d, int type, int index)
+{
+    highlight *h = highlight_at(d, type, index);
+    if (h) go_to_offset(d, h->start);
+}
+
+/* The box spans the screen's width; its top and bottom are where the ends fall in the page's text. */
+int reader_getRangeBox(reader *d, location *start, location *end, box *rect)
+{
+    long from = d->pageStart[d->page], length = d->pageStart[d->page + 1] - from;
+    if (!start || !end) return FAILED;
+    rect->xMin = 0;
+    rect->xMax = d->width;
+    rect->yMin = length ? (double)(start->offset - from) * d->height / length : 0;
+    rect->yMax = length ? (double)(end->offset - from) * d->height / length : 0;
+    return SUCCESS;
+}
+
+void reader_allowExternalLinks(reader *d, int allow) { d->externalLinks = allow; }
+
+/* The links of the current page, one for each of its link: lines, each over the page's text. */
+int reader_getNextLinkRange(reader *d, location **start, location **end)
+{
+    while (d->nextLink < d->nlinks && d->linkPage[d->nextLink] != d->page + 1) d->nextLink++;
+    if (d->nextLink == d->nlinks) return 0;
+    d->nextLink++;
+    *start = new_location(d, d->pageStart[d->page]);
+    *end = new_location(d, d->pageStart[d->page + 1] - 1);
+    return 1;
+}
+
+int reader_getFirstLinkRange(reader *d, location **start, location **end)
+{
+    d->nextLink = 0;
+    return reader_getNextLinkRange(d, start, end);
+}
+
+/* A link at the location's page goes to its target page. */
+int reader_activateLinkByLocation(reader *d, location *l)
+{
+    int page = l ? (int)location_getPagePosition(l) + 1 : 0;
+    for (int i = 0; i < d->nlinks; i++)
+        if (d->linkPage[i] == page) {
+            go_to_page(d, d->linkTarget[i] - 1);
+            return 1;
+        }
+    return 0;
+}
+
+/* A content iterator is a location of its own that moves on by characters. */
+location *reader_getContentIterator(reader *d, location *start) { return new_location(d, start ? start->offset : 0); }
+
+location *ci_getCurrentPosition(location *it) { return new_location(it->doc, it->offset); }
+
+void ci_moveNext(location *it)
+{
+    reader *d = it->doc;
+    while (it->offset < d->length && (d->text[++it->offset] & 0xC0) == 0x80) continue;
+}
+
+void ci_release(location *it) { location_release(it); }
+
+/* A speak unit is the text from the iterator to the end of its sentence (. ! ? or a page's end),
+   cut to fit the buffer; the iterator moves past it. Without an end the range ends with the
+   screen; an iterator already past it reads on and reports the crossing. */
+int reader_iterateSpeakUnit(reader *d, location **it, char *buf, unsigned *size, location *start, location *end)
+{
+    long from = (*it)->offset, stop = end ? end->offset : d->pageStart[d->page + 1], to = from;
+    long limit = stop > from ? stop : d->length;
+    (void)start;
+    while (to < limit && !strchr(".!?\n", d->text[to++])) continue;
+    if (to - from >= (long)*size)
+        for (to = from + *size - 1; to > from && (d->text[to] & 0xC0) == 0x80; to--) continue;
+    put_text(d, from, to, buf, size);
+    (*it)->offset = to;
+    return to >= d->length ? CI_DOC_END : to < stop ? CI_SCREEN_NOT_END : stop > from ? CI_SCREEN_END : CI_SCREEN_CROSS;
+}
+
+void reader_getPageText(reader *d, char *buf, unsigned *size) { put_text(d, d->pageStart[d->page], d->pageStart[d->page + 1], buf, size); }
+
+int reader_getRangeText(reader *d, location *begin, location *end, char *buf, unsigned *size)
+{
+    put_text(d, begin ? begin->offset : 0, end ? end->offset : 0, buf, size);
+    return begin && end ? SUCCESS : FAILED;
+}
+
+int reader_getPageProgressionDirection(reader *d) { (void)d; return PPD_LTR; }
+
+/* Layout settings are kept; with nothing rendered they change nothing else. */
+void reader_setFontSize(reader *d, unsigned fontSize) { d->fontSize = fontSize; }
+
+void reader_showPageNumbers(reader *d, int show) { d->pageNumbers = show; }
+
+void reader_setPagingMode(reader *d, int mode) { d->pagingMode = mode; }
+
+void reader_setEnvironmentMatrix(reader *d, matrix *m) { d->env = *m; }
+
+void reader_setNavigationMatrix(reader *d, matrix *m) { d->nav = *m; }
+
+int reader_getNavigationMatrix(reader *d, matrix *m)
+{
+    *m = d->nav;
+    return 1;
+}
+
+void reader_setViewport(reader *d, double width, double height, int clip)
+{
+    (void)clip;
+    d->viewport[0] = width;
+    d->viewport[1] = height;
+}
+
+void reader_setPageDecoration(reader *d, page_decoration *decoration) { d->decoration = *decoration; }
+
+/* The rights of the book's record, or of its own licence when no library holds it. */
+int reader_getRights(reader *d, rights_handle **rights)
+{
+    record *r = record_for_url(d->url);
+    return record_getRights(r ? r : &d->license, 0, rights);
+}
+
+/* The static constraint here is the expiry. */
+int rights_IsStaticConstraintsAllowed(raw_permission *p)
+{
+    return p->isValid == B_TRUE && (!p->expiration || p->expiration > now_ms());
+}
+
+/* ---- mouse events: nothing is under the pointer ---- */
+
+mouse_event *events_createMouseEvent(int type, int button, int modifiers, int x, int y)
+{
+    mouse_event *e = malloc(sizeof *e);
+    *e = (mouse_event){ type, button, modifiers, x, y };
+    return e;
+}
+
+/* Takes the event; reports the default pointer with no link, tooltip or highlight under it. */
+void reader_handleEvent(reader *d, mouse_event *e)
+{
+    mouse_info nothing = { CT_DEFAULT, NULL, NULL, HT_NONE, -1 };
+    free(e);
+    notify(READER_REPORT_MOUSE_LOCATION_INFO, d, &nothing);
+}
+
+int mli_getPointerType(mouse_info *m) { return m->pointer; }
+
+void mli_getLinkURL(mouse_info *m, char *buf, unsigned *size) { put(m->link, buf, size); }
+
+void mli_getTooltip(mouse_info *m, char *buf, unsigned *size) { put(m->tooltip, buf, size); }
+
+int mli_getHighlightType(mouse_info *m) { return m->highlightType; }
+
+int mli_getHighlightIndex(mouse_info *m) { return m->highlightIndex; }
+
+/* ---- table of contents: the root's sub-items are the book's toc: lines ---- */
+
+static toc_item *new_toc_item(reader *d, int index)
+{
+    toc_item *t = malloc(sizeof *t);
+    t->doc = d;
+    t->index = index;
+    return t;
+}
+
+toc_item *reader_getRootTOCItem(reader *d) { return new_toc_item(d, -1); }
+
+int tocItem_getSubItemCount(toc_item *t) { return t->index < 0 ? t->doc->ntoc : 0; }
+
+toc_item *tocItem_getSubItem(toc_item *t, int i) { return t->index < 0 && i >= 0 && i < t->doc->ntoc ? new_toc_item(t->doc, i) : NULL; }
+
+void tocItem_getTitle(toc_item *t, char *buf, unsigned *size) { put(t->index < 0 ? NULL : t->doc->tocTitle[t->index], buf, size); }
+
+location *tocItem_getLocation(toc_item *t) { return reader_getLocationByPosition(t->doc, t->index < 0 ? 0 : t->doc->tocPage[t->index] - 1); }
+
+void tocItem_release(toc_item *t) { free(t); }
+
+/* ---- printing: a printing reader is laid out at the print size ---- */
+
+int print_initReaderBeforePrint(reader *d, int type, double zoom, int width, int height)
+{
+    (void)type;
+    d->env.a = d->env.d = zoom;
+    reader_setViewport(d, width, height, 1);
+    return 1;
+}
+
+int print_setupPDFReaderBeforeRender(reader *d, int width, int height, int *viewportWidth, int *viewportHeight)
+{
+    *viewportWidth = width;
+    *viewportHeight = height;
+    reader_setViewport(d, width, height, 1);
+    return 1;
+}
+
+/* ---- DRM processor: pass hashes ---- */
+
+void *drm_createMain(message_cb cb)
+{
+    message_cb *drm = malloc(sizeof *drm);
+    *drm = cb;
+    return drm;
+}
+
+void drm_release(void *drm) { free(drm); }
+
+/* From now on books whose passhash: line holds this operator, name and code open. */
+int drm_addPasshash(void *drm, const char *operatorURL, const char *username, const char *password)
+{
+    char entry[1024];
+    (void)drm;
+    if (npasshashes == MAX_ITEMS) return FAILED;
+    snprintf(entry, sizeof entry, "%s %s %s", operatorURL, password, username);
+    passhashes[npasshashes++] = strdup(entry);
+    return SUCCESS;
 }
