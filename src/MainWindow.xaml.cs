@@ -992,7 +992,7 @@ namespace DE
 
                         case DE.Model.Utils.RET_CODE.RET_RECORD_CORE_EXPIRED:
                             bvm.Book.Status.Permission = BOOK_STATUS_PERMISSION.EXPIRED;
-                            DE.View.Dialogs.DialogFactory.OpenExpiredBook(bvm.Title);
+                            DE.View.Dialogs.DialogFactory.OpenExpiredBook(bvm.Title, bvm);
                             break;
 
                         case DE.Model.Utils.RET_CODE.RET_RECORD_CORE_WRONG_DEVICE:
@@ -1256,6 +1256,7 @@ namespace DE
         private void OpenPasshashBookWithoutLibrary_OK(object sender, UserPasswordEventArgs e)
         {
             MainDataProxy.Instance.FulfillmentDataProxy.AddPasshash(e.User, e.Password);
+            _isOpeningBook = false;
             OpenBookWithoutLibrary(BookToOpenPath);
         }
 

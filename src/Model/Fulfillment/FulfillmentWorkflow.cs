@@ -103,8 +103,8 @@ namespace DE.Model.Fulfillment
             ActivationWorkflow activation = sender as ActivationWorkflow;
             activation.WorkFlowFailed -= ActivationWorkFlowFailed;
             this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
-            MainWindow.Instance.FulfillNext();
             MainWindow.Instance.IsEnabled = true;
+            MainWindow.Instance.FulfillNext();
         }
 
         private void FulfillmentWorkflow_FulfillCancelled(object sender, EventArgs e)
@@ -201,6 +201,7 @@ namespace DE.Model.Fulfillment
                     this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
 
+                    MainWindow.Instance.IsEnabled = true;
                     MainWindow.Instance.FulfillNext();
                     
                     _isFirstTime = true;
@@ -208,6 +209,7 @@ namespace DE.Model.Fulfillment
                 case FULFILLMENT_STATE.FS_SHOW_ERRORS:
                     // Only the first space-separated word of the error text is compared.
                     string errorMsg = getErrorCode(Marshal.PtrToStringAnsi(param1));
+                    MainWindow.Instance.IsEnabled = true;
                     // Show error message
                     if (errorMsg.Equals(connctionError))
                     {                          
@@ -227,14 +229,13 @@ namespace DE.Model.Fulfillment
                     // Runs after whichever dialog was shown, for all three branches.
                     this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
-                    MainWindow.Instance.IsEnabled = true;
                     _isFirstTime = true;
                     break;
                 case FULFILLMENT_STATE.FS_FAILED:
                     this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
-                    MainWindow.Instance.FulfillNext();
                     MainWindow.Instance.IsEnabled = true;
+                    MainWindow.Instance.FulfillNext();
                     _isFirstTime = true;
                     break;
                 // Cancel is offered only between download start and download end.
@@ -250,12 +251,13 @@ namespace DE.Model.Fulfillment
         }
         
         /// <summary>
-        /// Cancel in the password dialog releases the handle without sending FUA_CANCEL, then moves
-        /// on.
+        /// Cancel in the password dialog releases the handle without sending FUA_CANCEL, closes the
+        /// progress dialog, then moves on.
         /// </summary>
         private void FulfillmentWorkflow_FulfillCancel(object sender, EventArgs e)
         {
             this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+            ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
             MainWindow.Instance.FulfillNext();
         }
 

@@ -136,13 +136,13 @@ namespace DE.View.Dialogs
             openBookFailed.ShowDialog();
         }
 
-        public static void OpenExpiredBook(String bookTitle)
+        public static void OpenExpiredBook(String bookTitle, ViewModel.BookViewModel book)
         {
             // Also not cancelable; the user can only acknowledge the expired book.
             ConfirmDialog openBookFailed = new ConfirmDialog()
             {
                 Width = 445.0,
-                ViewModel = new ViewModel.Dialogs.OpenExpiredBookDialogViewModel(),
+                ViewModel = new ViewModel.Dialogs.OpenExpiredBookDialogViewModel(book),
                 TitleTxt = LocalResources.SystemDialogRes.STR_OPENBOOKFAILED_TITLE + bookTitle,
                 ContentTxt = LocalResources.SystemDialogRes.STR_OPENEXPIREDBOOK_CONTENT,
                 ConfirmTxt = String.Format(LocalResources.SystemDialogRes.STR_OPENEXPIREDBOOK_CONFIRM_MSG, bookTitle),

@@ -166,6 +166,8 @@ namespace DE.View.Dialogs
         {
             this.ViewModel.Cancel();
 
+            // A final state reported inside Cancel has already disposed and closed the dialog.
+            if (this.ViewModel == null) return;
             this.Dispose();
 
             this.Close();

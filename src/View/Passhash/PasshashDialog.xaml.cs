@@ -131,6 +131,7 @@ namespace DE.View.Passhash
             if (_isFirstTime)
                 ErrPanel.Visibility = Visibility.Collapsed;
             else {
+                ErrDescriptionTextBlock.Text = PasshashRes.STR_PASSHASHDIALOG_ERROR;
                 ErrPanel.Visibility = Visibility.Visible;
                 ErrDescriptionTextBlock.Focus();
             }
@@ -183,10 +184,11 @@ namespace DE.View.Passhash
         /// <param name="e"></param>
         private void CancelButton_Click(object sender, RoutedEventArgs e) {
             // At least one FulfillCancel subscriber must be attached, because it is invoked
-            // without a null check. The main window is re-enabled here only on cancel.
+            // without a null check. The main window is re-enabled here only on cancel, before the
+            // subscriber goes on to the next token.
             Close();
-            _fulfillCancel(this, null);
             MainWindow.Instance.IsEnabled = true;
+            _fulfillCancel(this, null);
         }
 
         #endregion Buttons

@@ -23,10 +23,10 @@ namespace DE.ViewModel.Dialogs
         public void Cancel()
         {
             // FulfillCancelled is raised without a null check, so a handler must be subscribed
-            // before Cancel is called. The main window is re-enabled only after listeners have
-            // run.
-            FulfillCancelled( this, null );
+            // before Cancel is called. The main window is re-enabled before the listeners run,
+            // as they may go on to the next token.
             MainWindow.Instance.IsEnabled = true;
+            FulfillCancelled( this, null );
         }
 
         public void FulfillEnd()

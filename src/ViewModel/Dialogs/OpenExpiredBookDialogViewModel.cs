@@ -9,6 +9,13 @@ namespace DE.ViewModel.Dialogs
     /// </summary>
     class OpenExpiredBookDialogViewModel : ViewModelBase, IConfirmDialogViewModel, IDisposable
     {
+        private readonly BookViewModel book;
+
+        public OpenExpiredBookDialogViewModel(BookViewModel book)
+        {
+            this.book = book;
+        }
+
         #region IConfirmDialogViewModel member
 
         public void Confirm()
@@ -17,8 +24,9 @@ namespace DE.ViewModel.Dialogs
             // confirming without checking leaves the book in place.
             if (this.isToRemove)
             {
-                // Executes the RemoveBook routed command with no parameter and no target element.
-                Commands.RemoveBook.Execute(null, null);
+                // The expired book itself is removed, not the selection, and without a second
+                // confirmation.
+                MainWindow.Instance.ViewModel.RemoveBook(this.book);
             }
         }
 
