@@ -180,13 +180,16 @@ namespace DE
 
             _viewModel = new MainWindowViewModel();
             DataContext = _viewModel;
-            _viewModel.Init();
             // Fulfill is subscribed before LibraryLoaded. Handlers run in that order, so queued
             // fulfillments start before a pending book is opened.
             _viewModel.LibraryLoaded += new MainWindowViewModel.LibraryEventHandler(Fulfill);
             _viewModel.LibraryLoaded += new MainWindowViewModel.LibraryEventHandler(LibraryLoaded);
             _viewModel.BookAdded += new MainWindowViewModel.LibraryEventHandler(BookAdded);
             _viewModel.BookAddedFailed += new MainWindowViewModel.LibraryEventHandler(BookAddedFailed);
+            // Subscribed and given the settings before the library loads: the engine may report it
+            // loaded within Init.
+            _settings = ConfigurableWindowSettings.Instance;
+            _viewModel.Init();
 
             var lblBinding = new Binding("AllDataProperty");
             lblBinding.Source = _viewModel;
@@ -200,7 +203,6 @@ namespace DE
             menuComputerDevice.ItemsSource = _viewModel.ComputerDevices;
             mainMenuComputerDevice.ItemsSource = _viewModel.ComputerDevices;
             listView.AddHandler(Thumb.DragDeltaEvent, new DragDeltaEventHandler(Thumb_DragDelta), true);
-            _settings = ConfigurableWindowSettings.Instance;
 
             if (_settings.LibraryContentView.Equals(TILE_VIEW))
             {
@@ -691,16 +693,16 @@ namespace DE
         }
 
         /// <summary>
-        /// A shelf created through "new bookshelf" in the copy command gets the selected books when
-        /// its name is committed. The flag is cleared in every case.
+        /// A shelf created through "new bookshelf" in the copy command gets the books selected then
+        /// at its first change, when it is named. The flag is cleared in every case.
         /// </summary>
         private void onTagChanged(object sender, TagEventArgs e)
         {
             if (_isCopytoNewBookshelf)
             {
-                foreach (var item in listView.SelectedItems)
+                foreach (BookViewModel item in _newBookshelfBooks)
                 {
-                    (item as BookViewModel).Book.AttachTag(e.Tag);
+                    item.Book.AttachTag(e.Tag);
                 }
             }
             _isCopytoNewBookshelf = false;
@@ -1574,8 +1576,8 @@ namespace DE
                 if (_CurSortCol != null)
                 {
                     AdornerLayer.GetAdornerLayer(_CurSortCol).Remove(_CurAdorner);
-                    listView.Items.SortDescriptions.Clear();
                 }
+                listView.Items.SortDescriptions.Clear();
 
                 // The first click on a column in All, Borrowed or Purchased uses that shelf's
                 // saved direction. Elsewhere, and on a repeated click, the direction toggles. Date
@@ -1644,6 +1646,7 @@ namespace DE
             }
         }
         bool _isCopytoNewBookshelf = false;
+        List<BookViewModel> _newBookshelfBooks;
 
         void OpenBook_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
         {
@@ -1793,6 +1796,7 @@ namespace DE
                 _readingView.requestToClose();
                 
                 contentArea.Children.Remove(_readingView);
+                _readingView = null;
                 MainDataProxy.Instance.MainReaderDataProxy.ReaderVO.PropertyChanged -= currentReaderPropertyChanged;
             }
             foreach (BookViewModel bvm in _viewModel.RecentReadBooks)
@@ -2171,7 +2175,7 @@ namespace DE
                 if (listView.Items.Count > 0)
                 {
                     listViewItem = listView.ItemContainerGenerator.ContainerFromIndex(0) as ListViewItem;
-                    return listViewItem.IsFocused;
+                    return listViewItem != null && listViewItem.IsFocused;
                 }
                 else return false;
             }            
@@ -2722,6 +2726,8 @@ namespace DE
                             copyBooks.Add(bvm);
                         }
                         copyBookCount = copyBooks.Count;
+                        _viewModel.SetDestLibrary((data as DeviceVO).LibHandle);
+                        targetTag = IntPtr.Zero;
                         CopyBook(IntPtr.Zero);
                     }
                 }
@@ -2758,8 +2764,11 @@ namespace DE
             {
                 if (e.Parameter.Equals(DE.Properties.Resources.STR_NEWBOOKSHELF))
                 {
-                    _viewModel.AddBookshelf();
+                    // Taken before the new shelf is selected, which filters the books out of the
+                    // selection, and before it is named, which sends the tag change.
+                    _newBookshelfBooks = listView.SelectedItems.Cast<BookViewModel>().ToList();
                     _isCopytoNewBookshelf = true;
+                    _viewModel.AddBookshelf();
                 }
                 else
                 {

@@ -55,7 +55,7 @@ namespace DE.ViewModel
         private ObservableCollection<BookViewModel> _lastAddedBooks;
         private ObservableCollection<object> _userbookshelves;
         private ObservableCollection<object> _computerDevices;
-        private string _allDataProperty;
+        private string _allDataProperty = string.Empty;
         private string _unCheckedThumbnailViewButtonImage;
         private string _checkedThumbnailViewButtonImage;
         private string _unCheckedListViewButtonImage;
@@ -422,8 +422,8 @@ namespace DE.ViewModel
                 {
                     LibraryTags.Add(tag);
                 }
-                // Attached after the initial tags are set up. The AllDataProperty heading is set
-                // when a filter or NoFiltering runs.
+                // Attached after the initial tags are set up. The AllDataProperty heading stays
+                // empty until a filter or NoFiltering runs.
                 LibraryBooks.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OnLibraryBooksChanged);
             }
             else
@@ -463,9 +463,12 @@ namespace DE.ViewModel
                 this.NoFiltering(e.DeviceLibrary.Name);
             this._deviceLibraryVO = e.DeviceLibrary;
             // The borrowed and purchased tags go at index 0 and 1 of the loaded library's tag list
-            // before its book tags are rebuilt.
-            this._deviceLibraryVO.TagList.Insert(0, BorrowedTagVO);
-            this._deviceLibraryVO.TagList.Insert(1, PurchasedTagVO);
+            // before its book tags are rebuilt, once: a library selected again keeps them.
+            if (!this._deviceLibraryVO.TagList.Contains(BorrowedTagVO))
+            {
+                this._deviceLibraryVO.TagList.Insert(0, BorrowedTagVO);
+                this._deviceLibraryVO.TagList.Insert(1, PurchasedTagVO);
+            }
             this._deviceLibraryVO.UpdateBookTagList();
               
 
@@ -481,8 +484,7 @@ namespace DE.ViewModel
             {
                 this.IsLastReadBookVisible = false;
             }
-            // RecentReadBooks is not cleared here, unlike in OnLibraryPropertyChanged. Each load
-            // appends the primary library's recent list.
+            this.RecentReadBooks.Clear();
             foreach (BookRecordVO book in this._mainDataProxy.GetPrimaryLibrary().RecentReadBookList)
                 this.RecentReadBooks.Add(new BookViewModel(book));
 
@@ -639,9 +641,13 @@ namespace DE.ViewModel
 
                 this.LastAddedBooks.Add(bvm);
 
-                // A book added while a user shelf is selected is put on that shelf as well.
+                // A book added while a user shelf is selected is put on that shelf as well, and
+                // the shelf is filtered again so it shows.
                 if (selectedTag != null)
+                {
                     bvm.Book.AttachTag(this.selectedTag);
+                    this.FilterTag();
+                }
                 BookAdded();
                 // The purchased and borrowed views are not refreshed by OnLibraryBooksChanged, so
                 // they are re-applied here to update the list and its count.
