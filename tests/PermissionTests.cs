@@ -18,11 +18,6 @@ namespace DE.Tests
             this.engine = engine;
         }
 
-        private static long UtcMilliseconds(DateTime time)
-        {
-            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
-        }
-
         [Fact]
         public void PrintRightLimitsPagesAndResolution()
         {
@@ -63,9 +58,9 @@ namespace DE.Tests
         public void LoanPastItsEndIsExpiredAndStaysExpiredOnReload()
         {
             BookRecordVO ended = engine.AddBook("ended.epub", "text: page", "fulfillment: borrowed",
-                "right: display expires=" + UtcMilliseconds(DateTime.Now.AddDays(-1)));
+                "right: display expires=" + Engine.UtcMilliseconds(DateTime.Now.AddDays(-1)));
             BookRecordVO running = engine.AddBook("running.epub", "text: page", "fulfillment: borrowed",
-                "right: display expires=" + UtcMilliseconds(DateTime.Now.AddDays(1)));
+                "right: display expires=" + Engine.UtcMilliseconds(DateTime.Now.AddDays(1)));
             ended.UpdateExpiration();
             running.UpdateExpiration();
 

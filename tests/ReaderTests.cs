@@ -21,18 +21,13 @@ namespace DE.Tests
             this.engine = engine;
         }
 
-        private static long UtcMilliseconds(DateTime time)
-        {
-            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
-        }
-
         [Fact]
         public void LoanPastItsEndDoesNotOpen()
         {
             BookRecordVO ended = engine.AddBook("loan-ended.epub", "text: page", "fulfillment: borrowed",
-                "right: display expires=" + UtcMilliseconds(DateTime.Now.AddDays(-1)));
+                "right: display expires=" + Engine.UtcMilliseconds(DateTime.Now.AddDays(-1)));
             BookRecordVO running = engine.AddBook("loan-running.epub", "text: page", "fulfillment: borrowed",
-                "right: display expires=" + UtcMilliseconds(DateTime.Now.AddDays(1)));
+                "right: display expires=" + Engine.UtcMilliseconds(DateTime.Now.AddDays(1)));
 
             Assert.False(MainDataProxy.Instance.InitReader(ended));
             Assert.Equal(RET_CODE.RET_RECORD_CORE_EXPIRED, MainDataProxy.Instance.MainReaderDataProxy.ReaderVO.ErrorCode);

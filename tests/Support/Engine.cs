@@ -112,6 +112,14 @@ namespace DE.Tests.Support
             return Api.GetMethod(name).Invoke(null, args);
         }
 
+        /// <summary>
+        /// A time as the engine keeps it: UTC milliseconds since 1970.
+        /// </summary>
+        public static long UtcMilliseconds(DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
+        }
+
         public static string Bookmark(IntPtr location)
         {
             return ModelUtils.GetMutableString((byte[] buffer, ref uint size) =>
