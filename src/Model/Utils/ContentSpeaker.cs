@@ -180,6 +180,7 @@ namespace DE.Model.Utils
             if (rangeBeginLoc != IntPtr.Zero) RMSDK_API.location_release(rangeBeginLoc);
             if (rangeEndLoc != IntPtr.Zero) RMSDK_API.location_release(rangeEndLoc);
             if (it != IntPtr.Zero) RMSDK_API.ci_release(it);
+            lastLocation = rangeBeginLoc = rangeEndLoc = it = IntPtr.Zero;
 
             current_text = null;
             speaker = null;
