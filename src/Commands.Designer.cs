@@ -112,6 +112,8 @@ namespace DE {
             Commands.ShowNotePanel = new RoutedUICommand("ShowNotePanel", "ShowNotePanel", typeof(Commands));
             Commands.AddNoteToSelection = new RoutedUICommand("AddNoteToSelection", "SAddNoteToSelectionhowNotePanel", typeof(Commands));
             Commands.ShowGoToPageWindow = new RoutedUICommand("ShowGoToPageWindow", "ShowGoToPageWindow", typeof(Commands));
+            Commands.DisplaySinglePage = new RoutedUICommand("Single Page", "DisplaySinglePage", typeof(Commands));
+            Commands.DisplaySinglePageContinue = new RoutedUICommand("Single Page Continuous", "DisplaySinglePageContinue", typeof(Commands));
             Commands.ZoomToFitPage = new RoutedUICommand("Zoom To Fit Page", "ZoomToFitPage", typeof(Commands));
             Commands.ZoomToFitWidth = new RoutedUICommand("Zoom To Fit Width", "ZoomToFitWidth", typeof(Commands));
             Commands.ZoomToActualSize = new RoutedUICommand("Zoom To Actual Size", "ZoomToActualSize", typeof(Commands));

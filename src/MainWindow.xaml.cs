@@ -173,6 +173,11 @@ namespace DE
             Commands.HighlightText.InputGestures.Add(new KeyGesture(Key.M, ModifierKeys.Control));
             //Handle Go To Book List View in Reading View
             Commands.GoToBookListView.InputGestures.Add(new KeyGesture(Key.L, ModifierKeys.Control | ModifierKeys.Shift));
+            Commands.IncSpeed.InputGestures.Add(new KeyGesture(Key.OemPlus, ModifierKeys.Control | ModifierKeys.Shift));
+            Commands.IncSpeed.InputGestures.Add(new KeyGesture(Key.Add, ModifierKeys.Control | ModifierKeys.Shift));
+            Commands.DecSpeed.InputGestures.Add(new KeyGesture(Key.OemMinus, ModifierKeys.Control | ModifierKeys.Shift));
+            Commands.DecSpeed.InputGestures.Add(new KeyGesture(Key.Subtract, ModifierKeys.Control | ModifierKeys.Shift));
+            Commands.ExitSpeaker.InputGestures.Add(new KeyGesture(Key.Escape));
 
             // The gestures above are registered before InitializeComponent so the command bindings
             // in XAML see them at once.
@@ -1325,25 +1330,26 @@ namespace DE
         }
 
         /// <summary>
-        /// Keeps the window title and automation text in line with read-aloud mode. Depends on _bvm
-        /// being set, which only the library open path does.
+        /// Keeps the window title and automation text in line with read-aloud mode. The title is
+        /// taken from the book being read, opened from the library or without it.
         /// </summary>
         private void currentReaderPropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
                 case "Status":
+                    string bookTitle = new BookViewModel(MainDataProxy.Instance.MainReaderDataProxy.ReaderVO.CurrentBook).Title;
                     switch (MainDataProxy.Instance.MainReaderDataProxy.ReaderVO.Status)
                     {
                         case READER_STATUS.SPEAK:
                         case READER_STATUS.SPEAK_PLAYING:
                         case READER_STATUS.SPEAK_PAUSED:
-                            Title = "Adobe Digital Editions - " + _bvm.Title + " (Read To Me)";
+                            Title = "Adobe Digital Editions - " + bookTitle + " (Read To Me)";
                             _viewModel.AutomationContent = Title + ". Press Spacebar to play and pause. " + "Press Ctrl + Shift + Plus to increase the speed. Press Ctrl + Shift + Minus to descrease the speed. Press Escape to exit";
                             break;
                         case READER_STATUS.VIEW:
                         default:
-                            Title = "Adobe Digital Editions - " + _bvm.Title;
+                            Title = "Adobe Digital Editions - " + bookTitle;
                             _viewModel.AutomationContent = Title;
                             break;
                     }

@@ -319,6 +319,12 @@ namespace DE.View
             //release all toc items
             releaseToc();
 
+            // The close can complete inside RequestToCloseBook and clear _speakerView, so the
+            // speaker is stopped first.
+            if (_speakerView != null)
+            {
+                _speakerView.Exit();
+            }
             if (_viewModel != null)
             {
                 // The width is read from the column only while the panel is shown. When it is
@@ -334,10 +340,6 @@ namespace DE.View
                 // view model raises BookClosed while still inside RequestToCloseBook.
                 _viewModel.BookClosed += new EventHandler<CancelEventArgs>(bookClosed);
                 _viewModel.RequestToCloseBook();
-            }
-            if (_speakerView != null)
-            {
-                _speakerView.Exit();
             }
             
         }

@@ -127,6 +127,10 @@ namespace DE.View
         {
             PlayPauseResume();
         }
+        private void stopBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Exit();
+        }
         #endregion
 
         #region private method
