@@ -2794,7 +2794,8 @@ namespace DE
                 }
                 copyBookCount = copyBooks.Count;
                 _viewModel.SetDestLibrary((string)null);
-                CopyBook(_viewModel.FindPrimaryLibTag((String)e.Parameter).Handle);
+                targetTag = _viewModel.FindPrimaryLibTag((String)e.Parameter).Handle;
+                CopyBook(targetTag);
             }
         }
 

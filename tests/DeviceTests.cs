@@ -24,29 +24,15 @@ namespace DE.Tests
         [Fact]
         public void DeviceFolderIsFoundWithItsOwnLibrary()
         {
-            string folder = Path.Combine(engine.Folder, "device");
-            Directory.CreateDirectory(folder);
-            File.WriteAllLines(Path.Combine(folder, "carried.epub"), new[] { "DC.title: Carried", "text: page" });
             DeviceLibraryVO primary = engine.Library;
 
-            // The devices view looks for devices once, when it is set up.
-            Environment.SetEnvironmentVariable("DE_DEVICE_FOLDER", folder);
-            try
-            {
-                object devices = Activator.CreateInstance(typeof(MainDataProxy).Assembly.GetType("DE.ViewModel.DeviceViewModel"), true);
-                devices.GetType().GetMethod("Init").Invoke(devices, null);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("DE_DEVICE_FOLDER", null);
-            }
+            DeviceLibraryVO device = engine.Device;
 
-            DeviceLibraryVO device = MainDataProxy.Instance.ApplicationVO.DeviceLibraryList.Single(l => l.Name == "Device folder");
-            Assert.Equal("file://" + folder, device.RootURL);
+            Assert.Equal("file://" + Path.Combine(engine.Folder, "device"), device.RootURL);
             Assert.Same(primary, engine.Library);
             // As selecting the device does (MainDataProxy.SetCurrentLibrary).
             device.UpdateBookList();
-            Assert.Equal(new[] { "Carried" }, device.BookList.Select(b => b.Title));
+            Assert.Contains("Carried", device.BookList.Select(b => b.Title));
             Assert.DoesNotContain(primary.BookList, b => b.Title == "Carried");
         }
 

@@ -77,6 +77,27 @@ namespace DE.Tests
         }
 
         [Fact]
+        public void DeviceShelvesHoldTheDevicesPurchasedAndBorrowedBooks()
+        {
+            DeviceLibraryVO primary = engine.Library;
+            DeviceLibraryVO device = engine.Device;
+            MainWindowViewModel vm = LoadedViewModel();
+            try
+            {
+                // As the devices list does when the device is picked.
+                MainDataProxy.Instance.SetCurrentLibrary(device);
+                vm.FilterPurchased();
+                Assert.Equal("Bookshelves: Purchased (1)", vm.AllDataProperty);
+                vm.FilterBorrowed();
+                Assert.Equal("Bookshelves: Borrowed (1)", vm.AllDataProperty);
+            }
+            finally
+            {
+                MainDataProxy.Instance.ApplicationVO.CurrentDeviceLibrary = primary;
+            }
+        }
+
+        [Fact]
         public void BookAddedOnASelectedShelfIsShownThere()
         {
             MainWindowViewModel vm = LoadedViewModel();

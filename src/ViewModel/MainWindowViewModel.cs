@@ -62,8 +62,8 @@ namespace DE.ViewModel
         private string _checkedListViewButtonImage;
         /// <summary>
         /// Handles of the library's built-in borrowed and purchased tags. The borrowed and
-        /// purchased filters compare each book's tag handles against these. They are set in
-        /// AddSystemBookshelves.
+        /// purchased filters compare each book's tag handles against these. OnLibraryLoaded takes
+        /// them from the library it loads, as a device's books carry that library's own tags.
         /// </summary>
         public IntPtr BorrowedTag;
         public IntPtr PurchasedTag;
@@ -441,6 +441,10 @@ namespace DE.ViewModel
                 }
                 LibraryBooks.Clear();
             }
+            BorrowedTag = DE.Model.Utils.RMSDK_API.library_getBorrowedTag(e.DeviceLibrary.Handle);
+            BorrowedTagVO.Handle = BorrowedTag;
+            PurchasedTag = DE.Model.Utils.RMSDK_API.library_getPurchasedTag(e.DeviceLibrary.Handle);
+            PurchasedTagVO.Handle = PurchasedTag;
 
 
             // The list is built before the splash closes. The window is then shown before the rows
@@ -499,19 +503,15 @@ namespace DE.ViewModel
         /// <summary>
         /// Adds the built-in shelves in the order they appear in the list: all, not read, borrowed,
         /// purchased, recently read, recently added. Only borrowed and purchased get native tag
-        /// handles. The others are matched by their display names.
+        /// handles, in OnLibraryLoaded. The others are matched by their display names.
         /// </summary>
         private void AddSystemBookshelves()
         {
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_ALLITEMS));
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_NOTREAD));
             BorrowedTagVO = new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_BORROWED);
-            BorrowedTag = DE.Model.Utils.RMSDK_API.library_getBorrowedTag(_mainDataProxy.CurrentLibrary.Handle);
-            BorrowedTagVO.Handle = BorrowedTag;
             this.LibraryTags.Add(BorrowedTagVO);
             PurchasedTagVO = new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_PURCHASED);
-            PurchasedTag = DE.Model.Utils.RMSDK_API.library_getPurchasedTag(_mainDataProxy.CurrentLibrary.Handle);
-            PurchasedTagVO.Handle = PurchasedTag;
             this.LibraryTags.Add(PurchasedTagVO);
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_RECENTLYREAD));
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_RECENTLYADDED));

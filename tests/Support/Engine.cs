@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using DE.Model;
@@ -19,6 +20,7 @@ namespace DE.Tests.Support
     public class Engine : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "de-tests-" + Guid.NewGuid().ToString("N"));
+        private DeviceLibraryVO device;
 
         /// <summary>
         /// The app's internal class of native imports; looked up only after WpfStandIn is
@@ -55,6 +57,37 @@ namespace DE.Tests.Support
         public DeviceLibraryVO Library
         {
             get { return MainDataProxy.Instance.ApplicationVO.CurrentDeviceLibrary; }
+        }
+
+        /// <summary>
+        /// The device of a folder with a plain, a purchased and a borrowed book, found once, as the
+        /// devices view finds devices once, when it is set up.
+        /// </summary>
+        public DeviceLibraryVO Device
+        {
+            get
+            {
+                if (device == null)
+                {
+                    string deviceFolder = Path.Combine(folder, "device");
+                    Directory.CreateDirectory(deviceFolder);
+                    File.WriteAllLines(Path.Combine(deviceFolder, "carried.epub"), new[] { "DC.title: Carried", "text: page" });
+                    File.WriteAllLines(Path.Combine(deviceFolder, "bought.epub"), new[] { "DC.title: Bought", "text: page", "fulfillment: purchased" });
+                    File.WriteAllLines(Path.Combine(deviceFolder, "lent.epub"), new[] { "DC.title: Lent", "text: page", "fulfillment: borrowed" });
+                    Environment.SetEnvironmentVariable("DE_DEVICE_FOLDER", deviceFolder);
+                    try
+                    {
+                        object devices = Activator.CreateInstance(typeof(MainDataProxy).Assembly.GetType("DE.ViewModel.DeviceViewModel"), true);
+                        devices.GetType().GetMethod("Init").Invoke(devices, null);
+                    }
+                    finally
+                    {
+                        Environment.SetEnvironmentVariable("DE_DEVICE_FOLDER", null);
+                    }
+                    device = MainDataProxy.Instance.ApplicationVO.DeviceLibraryList.Single(l => l.Name == "Device folder");
+                }
+                return device;
+            }
         }
 
         public string Folder
