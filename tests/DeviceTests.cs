@@ -47,6 +47,7 @@ namespace DE.Tests
             // As selecting the device does (MainDataProxy.SetCurrentLibrary).
             device.UpdateBookList();
             Assert.Equal(new[] { "Carried" }, device.BookList.Select(b => b.Title));
+            Assert.Equal("file://" + Path.Combine(folder, "carried.epub"), device.BookList[0].ContentURL);
             Assert.DoesNotContain(primary.BookList, b => b.Title == "Carried");
         }
 

@@ -47,10 +47,11 @@ namespace DE.Tests
             Assert.Equal(-1, PermissionEnforceHelper.getCurrentCount(unlimited, print));
             Assert.Equal(600, PermissionEnforceHelper.getPermitedResolution(unlimited, 600));
 
+            // A book without rights of its own has every right, without limits.
             BookRecordVO free = engine.AddBook("free.pdf", "text: page");
-            Assert.False(free.getPermissions().IsValid);
-            Assert.Equal(RET_CODE.FAILED, free.getPermissions().ErrorCode);
-            Assert.Equal(0, PermissionEnforceHelper.getCurrentCount(free, null));
+            Assert.True(free.getPermissions().IsValid);
+            Assert.NotNull(free.getPermissions().ExcerptPermission);
+            Assert.Equal(-1, PermissionEnforceHelper.getCurrentCount(free, free.getPermissions().PrintPermission));
             Assert.Equal(600, PermissionEnforceHelper.getPermitedResolution(free, 600));
         }
 

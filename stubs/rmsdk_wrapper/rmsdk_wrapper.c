@@ -6,16 +6,21 @@
  * computer's library (partition 0) with its records, tags and private data; when the environment
  * variable DE_DEVICE_FOLDER names a folder, one removable device whose library holds the books of
  * that folder; the computer's and the device's activation records; rights read from the book
- * file; readers over a book's text. Copying puts a book's file into the other library's folder.
- * Nothing is rendered, and every fulfilment is refused, as there is no fulfilment server.
+ * file; readers over a book's text. A record's content URL is the file URL of the book's absolute
+ * path ("file:///C:/Books/a.epub"), by which books are compared. Copying puts a book's file into
+ * the other library's folder. Nothing is rendered, and every fulfilment is refused, as there is no
+ * fulfilment server. On Windows, LIBRARY_LOADED of library_load and the answer to an activation's
+ * credentials or chosen account are posted to the calling thread's message loop, as the app
+ * expects them after the call returns; without a loop (Linux, the tests) they are sent at once.
  *
  * Books are plain text files of "key: value" lines, read when a record is added (licence) and
  * when its metadata is set:
  *   DC.title / DC.creator / DC.publisher: metadata      text: one page of the book's text
  *   fulfillment: purchased | borrowed                   loan: ID   user: ID   returnable: true
- *   right: display|excerpt|print|play [count=N] [resolution=DPI] [expires=UTC ms]
+ *   right: display|excerpt|print|play [count=N] [resolution=DPI] [expires=UTC ms]  (no right:
+ *          lines: every right, without limits)
  *   toc: PAGE TITLE  an entry of the table of contents (pages count from 1, as their names)
- *   link: PAGE TARGET  one link on page PAGE to page TARGET
+ *   link: PAGE TARGET  one link on page PAGE to page TARGET (a page's links share its text as ranges)
  *   passhash: OPERATOR-URL CODE NAME  the book opens once drm_addPasshash was given that name and code
  * Strings cross as UTF-8; getters use the size protocol of ModelUtils.GetMutableString (capacity
  * in, needed length with terminator out, copied only when it fits). Messages go to the callback
@@ -29,14 +34,20 @@
 #include <sys/time.h>
 #include <unistd.h>
 #include <dirent.h>
+#ifdef _WIN32
+#define mouse_event win32_mouse_event /* windows.h declares a function of the stand-in's type name */
+#include <windows.h>
+#undef mouse_event
+#endif
 
 enum { SUCCESS, FAILED, RECORD_EXISTS };
 enum { LIBRARY_LOADED, LIBRARY_RECORD_ADDED, LIBRARY_RECORD_REMOVED, LIBRARY_TAG_ADDED = 14,
        LIBRARY_TAG_REMOVED, LIBRARY_TAG_CHANGED };
 enum { FT_NONE, FT_PURCHASED, FT_BORROWED };
 enum { B_FALSE, B_TRUE };
-enum { AS_USER_PASSWORD = 3, AS_SHOW_SUCCESS = 6, AS_DONE, AS_FAILED };
+enum { AS_USER_PASSWORD = 3, AS_SHOW_SUCCESS = 6, AS_DONE, AS_FAILED, AS_ANON_ACTIVATE_CONFIRMATION = 12 };
 enum { AUA_NEXT, AUA_CANCEL }; /* every workflow's next and cancel actions have these values */
+enum { AUA_USER_ANON_CONFIMATION = 4, AUA_GO_BACK };
 enum { RIS_DONE, RIS_FAILED };
 enum { SF_MATCH_CASE = 1, SF_BACK = 2, SF_WRAP = 8 };
 enum { RT_EPUB, RT_PDF };
@@ -123,11 +134,12 @@ typedef struct { reader *doc; long offset; int refs; } location;
 typedef struct { reader *doc; int index; } toc_item; /* index -1 is the root */
 typedef struct { int type, button, modifiers, x, y; } mouse_event;
 typedef struct { int pointer; const char *link, *tooltip; int highlightType, highlightIndex; } mouse_info;
-/* kind: the device activation workflow; rec, dst, tag: the book a copy waits to finish; choice:
-   the duplicate option chosen for all books; cancelled: no more books are copied. */
+/* kind: the device activation workflow; anonymous: a computer activation without an account was
+   chosen; rec, dst, tag: the book a copy waits to finish; choice: the duplicate option chosen for
+   all books; cancelled: no more books are copied. */
 typedef struct {
     state_cb cb;
-    int succeeded, kind, choice, cancelled;
+    int succeeded, kind, choice, cancelled, anonymous;
     record *rec;
     library *dst;
     tag *tag;
@@ -149,6 +161,59 @@ static long long now_ms(void)
 static void notify(int msg, void *p1, void *p2)
 {
     if (callback) callback(msg, p1, p2);
+}
+
+/* Sends state msg to w's callback, or with no w the message msg about the computer's library. */
+static void deliver(workflow *w, int msg)
+{
+    if (w) w->cb(msg, w, NULL, NULL);
+    else notify(msg, &lib, NULL);
+}
+
+#ifdef _WIN32
+/* Messages posted to the calling thread's message loop, each with the thread timer that sends it. */
+static struct posted { UINT_PTR timer; workflow *w; int msg; } posts[MAX_ITEMS];
+static int nposts;
+
+static void CALLBACK send_posted(HWND window, UINT message, UINT_PTR timer, DWORD time)
+{
+    (void)window; (void)message; (void)time;
+    KillTimer(NULL, timer);
+    for (int i = 0; i < nposts; i++)
+        if (posts[i].timer == timer) {
+            struct posted p = posts[i];
+            posts[i] = posts[--nposts];
+            deliver(p.w, p.msg);
+            return;
+        }
+}
+#endif
+
+/* Delivers msg after the call returns, as the app expects: on Windows from the calling thread's
+   message loop (a thread timer, which the WPF dispatcher runs), elsewhere (no loop) at once. */
+static void post(workflow *w, int msg)
+{
+#ifdef _WIN32
+    UINT_PTR timer = nposts < MAX_ITEMS ? SetTimer(NULL, 0, 0, send_posted) : 0;
+    if (timer) {
+        posts[nposts++] = (struct posted){ timer, w, msg };
+        return;
+    }
+#endif
+    deliver(w, msg);
+}
+
+/* Frees w; a message still posted for it is dropped. */
+static void release_workflow(workflow *w)
+{
+#ifdef _WIN32
+    for (int i = nposts; i-- > 0;)
+        if (posts[i].w == w) {
+            KillTimer(NULL, posts[i].timer);
+            posts[i] = posts[--nposts];
+        }
+#endif
+    free(w);
 }
 
 /* Copies s (NULL reads as "") into buf when it fits; size gets the length with terminator. */
@@ -183,9 +248,29 @@ static void kv_set(kv **list, const char *ns, const char *name, const char *valu
     e->value = strdup(value ? value : "");
 }
 
+/* The path of a file URL ("file:///C:/a" is "C:/a", "file:///tmp/a" is "/tmp/a"), or url itself. */
 static const char *url_path(const char *url)
 {
-    return strncmp(url, "file://", 7) == 0 ? url + 7 : url;
+    if (strncmp(url, "file://", 7) != 0) return url;
+    url += 7;
+    return url[0] == '/' && url[1] && url[2] == ':' ? url + 1 : url;
+}
+
+/* The file URL of the book at url or path (relative ones are in the working folder): "file:///"
+   and the absolute path with forward slashes. */
+static void file_url(const char *path, char *url, size_t cap)
+{
+    char abs[4096] = "";
+    path = url_path(path);
+#ifdef _WIN32
+    if (!_fullpath(abs, path, sizeof abs)) snprintf(abs, sizeof abs, "%s", path);
+    for (char *c = abs; *c; c++) if (*c == '\\') *c = '/';
+#else
+    char cwd[2048] = "";
+    if (*path != '/' && !getcwd(cwd, sizeof cwd)) *cwd = 0;
+    snprintf(abs, sizeof abs, "%s%s%s", cwd, *cwd ? "/" : "", path);
+#endif
+    snprintf(url, cap, "file:///%s", abs + (*abs == '/'));
 }
 
 /* Calls line(key, value, ctx) for each "key: value" line of the book file; 0 if unreadable. */
@@ -229,6 +314,16 @@ static void license_line(char *key, char *value, void *ctx)
             if (t == 0 && p->expires) kv_set(&r->priv, ADEPT_NS, "expirationTime", opt + 8);
         }
     }
+}
+
+/* Reads the book's licence into r; a book without right: lines has every right, without limits. */
+static int read_license(const char *url, record *r)
+{
+    if (!read_book(url, license_line, r)) return 0;
+    if (!r->hasRights)
+        for (int t = 0; t < PERMISSION_TYPES; t++) r->rights[t] = (right){ 1, -1, -1, 0 };
+    r->hasRights = 1;
+    return 1;
 }
 
 static void metadata_line(char *key, char *value, void *ctx)
@@ -354,7 +449,7 @@ int library_load(unsigned partition, void **handle)
     if (partition != 0) return FAILED;
     builtin_tags(&lib);
     *handle = &lib;
-    notify(LIBRARY_LOADED, &lib, NULL);
+    post(NULL, LIBRARY_LOADED);
     return SUCCESS;
 }
 
@@ -377,17 +472,19 @@ unsigned library_getRecordsLength(library *l) { return (unsigned)l->nrecords; }
 
 record *library_getRecord(library *l, unsigned i) { return i < (unsigned)l->nrecords ? l->records[i] : NULL; }
 
-/* Adds the book at path to l without a message; a purchased or borrowed book carries l's tag. */
+/* Adds the book at path (or URL) to l, under its file URL, without a message; a purchased or
+   borrowed book carries l's tag. */
 static int add_record(library *l, const char *path, int type, record **added)
 {
-    char *url = strdup(path);
+    char url[4200];
+    file_url(path, url, sizeof url);
     for (int i = 0; i < l->nrecords; i++)
-        if (strcmp(l->records[i]->url, url) == 0) { free(url); return RECORD_EXISTS; }
+        if (strcmp(l->records[i]->url, url) == 0) return RECORD_EXISTS;
     record *r = calloc(1, sizeof *r);
-    r->url = url;
     r->type = type;
     r->created = now_ms();
-    if (!read_book(url, license_line, r) || l->nrecords == MAX_ITEMS) { free(url); free(r); return FAILED; }
+    if (!read_license(url, r) || l->nrecords == MAX_ITEMS) { free(r); return FAILED; }
+    r->url = strdup(url);
     if (r->fulfillment != FT_NONE) r->tags[r->ntags++] = r->fulfillment == FT_PURCHASED ? l->purchasedTag : l->borrowedTag;
     l->records[l->nrecords++] = r;
     *added = r;
@@ -402,12 +499,14 @@ int library_addRecord(library *l, const char *path, int type)
     return ret;
 }
 
-/* The record of the book at url, or NULL when no library holds it. */
+/* The record of the book at url or path, or NULL when no library holds it. */
 static record *record_for_url(const char *url)
 {
+    char key[4200];
+    file_url(url, key, sizeof key);
     for (int k = 0; k < 2; k++)
         for (int i = 0; i < libraries[k]->nrecords; i++)
-            if (strcmp(libraries[k]->records[i]->url, url) == 0) return libraries[k]->records[i];
+            if (strcmp(libraries[k]->records[i]->url, key) == 0) return libraries[k]->records[i];
     return NULL;
 }
 
@@ -668,38 +767,47 @@ static void xml_escaped(char *out, size_t cap, const char *s)
 }
 
 /* A new activation record for the user of auth (there is no server to ask, so any non-empty user
-   name is taken), or NULL without one. */
-static char *activation_record(user_auth *auth)
+   name is taken), or NULL without one; an anonymous one has a user ID and no user name. */
+static char *activation_record(user_auth *auth, int anonymous)
 {
-    if (!auth || !auth->username || !*auth->username) return NULL;
-    char name[512], method[128], xml[1024];
-    xml_escaped(name, sizeof name, auth->username);
-    xml_escaped(method, sizeof method, auth->authprovider);
+    char name[512], method[128], user[700] = "", xml[1024];
+    if (!anonymous) {
+        if (!auth || !auth->username || !*auth->username) return NULL;
+        xml_escaped(name, sizeof name, auth->username);
+        xml_escaped(method, sizeof method, auth->authprovider);
+        snprintf(user, sizeof user, "<username method=\"%s\">%s</username>", method, name);
+    }
     snprintf(xml, sizeof xml, "<activationInfo><credentials><user>urn:uuid:00000000-0000-0000-0000-%012d</user>"
-             "<username method=\"%s\">%s</username></credentials></activationInfo>", ++activations, method, name);
+             "%s</credentials></activationInfo>", ++activations, user);
     return strdup(xml);
 }
 
-/* Next with credentials activates the computer for that user; Next after success ends the
-   workflow, Cancel fails it. */
+/* Next with credentials activates the computer for that user; choosing no account asks to confirm,
+   and Next then activates it anonymously, Go Back asks for credentials again. Next after success
+   ends the workflow, Cancel fails it. */
 void activations_updateState(workflow *w, int action, user_auth *auth, void *param2)
 {
     char *record;
     (void)param2;
     if (action == AUA_CANCEL) { w->cb(AS_FAILED, w, NULL, NULL); return; }
+    if (action == AUA_USER_ANON_CONFIMATION || action == AUA_GO_BACK) {
+        w->anonymous = action == AUA_USER_ANON_CONFIMATION;
+        w->cb(w->anonymous ? AS_ANON_ACTIVATE_CONFIRMATION : AS_USER_PASSWORD, w, NULL, NULL);
+        return;
+    }
     if (action != AUA_NEXT) return;
     if (w->succeeded) { w->cb(AS_DONE, w, NULL, NULL); return; }
-    if (!(record = activation_record(auth))) {
-        w->cb(AS_USER_PASSWORD, w, NULL, NULL);
+    if (!(record = activation_record(auth, w->anonymous))) {
+        post(w, AS_USER_PASSWORD);
         return;
     }
     free(activationRecord);
     activationRecord = record;
     w->succeeded = 1;
-    w->cb(AS_SHOW_SUCCESS, w, NULL, NULL);
+    post(w, AS_SHOW_SUCCESS);
 }
 
-void activations_releaseWorkflow(workflow *w) { free(w); }
+void activations_releaseWorkflow(workflow *w) { release_workflow(w); }
 
 /* ---- device activation: as the computer's, into the device's own record ---- */
 
@@ -738,9 +846,9 @@ void activations_updateStateForDevice(workflow *w, int action, void *param1, voi
     if (action == AUA_CANCEL) { w->cb(DAS_FAILED, w, NULL, NULL); return; }
     if (action != AUA_NEXT) return;
     if (w->succeeded) { w->cb(DAS_DONE, w, NULL, NULL); return; }
-    char *record = alone ? (param1 && activationRecord ? strdup(activationRecord) : NULL) : activation_record(param1);
+    char *record = alone ? (param1 && activationRecord ? strdup(activationRecord) : NULL) : activation_record(param1, 0);
     if (!record) {
-        w->cb(alone ? DAS_AUTHORIZE_DEVICE_CHOOSE_ACCOUNT : DAS_INPUT_USER_PASSWORD, w, NULL, NULL);
+        post(w, alone ? DAS_AUTHORIZE_DEVICE_CHOOSE_ACCOUNT : DAS_INPUT_USER_PASSWORD);
         return;
     }
     if (!alone) {
@@ -751,10 +859,10 @@ void activations_updateStateForDevice(workflow *w, int action, void *param1, voi
     deviceActivationRecord = record;
     w->succeeded = 1;
     if (alone) w->cb(DAS_SHOW_DEVICE_AUTHORIZING_PROGRESS, w, NULL, NULL);
-    w->cb(alone ? DAS_SHOW_DEVICE_AUTHORIZING_SUCCESS : DAS_SHOW_COMPUTER_DEVICE_AUTHORIZING_SUCCESS, w, NULL, NULL);
+    post(w, alone ? DAS_SHOW_DEVICE_AUTHORIZING_SUCCESS : DAS_SHOW_COMPUTER_DEVICE_AUTHORIZING_SUCCESS);
 }
 
-void activations_releaseDeviceWorkflow(workflow *w) { free(w); }
+void activations_releaseDeviceWorkflow(workflow *w) { release_workflow(w); }
 
 /* ---- devices: with DE_DEVICE_FOLDER naming a folder, one removable provider with one device
    and one partition, whose library holds the books in that folder ---- */
@@ -1017,7 +1125,7 @@ int reader_create(const char *url, int type, reader **handle, char *error, unsig
         return FAILED;
     }
     record *r = record_for_url(url);
-    if (!r) read_book(url, license_line, r = &d->license);
+    if (!r) read_license(url, r = &d->license);
     if (r->rights[0].expires && r->rights[0].expires < now_ms()) {
         ret = RET_RECORD_CORE_EXPIRED;
         strcpy(message, "E_LICENSE_EXPIRED the display right has expired");
@@ -1308,14 +1416,27 @@ int reader_getRangeBox(reader *d, location *start, location *end, box *rect)
 
 void reader_allowExternalLinks(reader *d, int allow) { d->externalLinks = allow; }
 
-/* The links of the current page, one for each of its link: lines, each over the page's text. */
+/* The range of link i: its share of its page's text (without the line end), the page's links
+   sharing it evenly in their order. */
+static void link_range(reader *d, int i, long *from, long *to)
+{
+    int n = 0, k = 0;
+    long start = d->pageStart[d->linkPage[i] - 1], length = d->pageStart[d->linkPage[i]] - 1 - start;
+    for (int j = 0; j < d->nlinks; j++)
+        if (d->linkPage[j] == d->linkPage[i]) n++, k += j < i;
+    *from = start + length * k / n;
+    *to = start + length * (k + 1) / n;
+}
+
+/* The links of the current page, one for each of its link: lines. */
 int reader_getNextLinkRange(reader *d, location **start, location **end)
 {
+    long from, to;
     while (d->nextLink < d->nlinks && d->linkPage[d->nextLink] != d->page + 1) d->nextLink++;
     if (d->nextLink == d->nlinks) return 0;
-    d->nextLink++;
-    *start = new_location(d, d->pageStart[d->page]);
-    *end = new_location(d, d->pageStart[d->page + 1] - 1);
+    link_range(d, d->nextLink++, &from, &to);
+    *start = new_location(d, from);
+    *end = new_location(d, to);
     return 1;
 }
 
@@ -1325,15 +1446,18 @@ int reader_getFirstLinkRange(reader *d, location **start, location **end)
     return reader_getNextLinkRange(d, start, end);
 }
 
-/* A link at the location's page goes to its target page. */
+/* The link whose range starts at the location goes to its target page. */
 int reader_activateLinkByLocation(reader *d, location *l)
 {
-    int page = l ? (int)location_getPagePosition(l) + 1 : 0;
-    for (int i = 0; i < d->nlinks; i++)
-        if (d->linkPage[i] == page) {
+    long from, to;
+    for (int i = 0; l && i < d->nlinks; i++) {
+        if (d->linkPage[i] < 1 || d->linkPage[i] > d->pages) continue;
+        link_range(d, i, &from, &to);
+        if (from == l->offset) {
             go_to_page(d, d->linkTarget[i] - 1);
             return 1;
         }
+    }
     return 0;
 }
 
@@ -1385,7 +1509,11 @@ void reader_setPagingMode(reader *d, int mode) { d->pagingMode = mode; }
 
 void reader_setEnvironmentMatrix(reader *d, matrix *m) { d->env = *m; }
 
-void reader_setNavigationMatrix(reader *d, matrix *m) { d->nav = *m; }
+void reader_setNavigationMatrix(reader *d, matrix *m)
+{
+    d->nav = *m;
+    notify(READER_REPORT_INTERNAL_NAVIGATION, d, NULL);
+}
 
 int reader_getNavigationMatrix(reader *d, matrix *m)
 {
