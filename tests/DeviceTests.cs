@@ -32,7 +32,7 @@ namespace DE.Tests
             Assert.Same(primary, engine.Library);
             // As selecting the device does (MainDataProxy.SetCurrentLibrary).
             device.UpdateBookList();
-            Assert.Contains("Carried", device.BookList.Select(b => b.Title));
+            Assert.Equal("file://" + Path.Combine(engine.Folder, "device", "carried.epub"), device.BookList.Single(b => b.Title == "Carried").ContentURL);
             Assert.DoesNotContain(primary.BookList, b => b.Title == "Carried");
         }
 
