@@ -203,7 +203,7 @@ namespace DE
             comboBoxSort.Background = Brushes.Transparent;
             listView.ItemsSource = _viewModel.LibraryBooks;
             menuBookshelf.ItemsSource = _viewModel.Userbookshelves;
-            mainMenuBookshelf.ItemsSource = _viewModel.Userbookshelves;
+            mainMenuBookshelf.ItemsSource = _viewModel.MainMenuUserbookshelves;
             listBoxBookshelves.ItemsSource = _viewModel.LibraryTags;
             menuComputerDevice.ItemsSource = _viewModel.ComputerDevices;
             mainMenuComputerDevice.ItemsSource = _viewModel.ComputerDevices;
@@ -2034,6 +2034,11 @@ namespace DE
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
+        }
+
+        void LastRead_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = _viewModel.LastReadBook.Count > 0;
         }
 
         void ReturnLastRead_CanExecute(Object sender, CanExecuteRoutedEventArgs e)

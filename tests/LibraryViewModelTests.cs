@@ -1,6 +1,11 @@
+using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using DE.Model;
+using DE.Model.Events;
+using DE.Model.Utils;
 using DE.Model.VO;
 using DE.ViewModel;
 using DE.Tests.Support;
@@ -94,6 +99,48 @@ namespace DE.Tests
             finally
             {
                 MainDataProxy.Instance.ApplicationVO.CurrentDeviceLibrary = primary;
+            }
+        }
+
+        /// <summary>
+        /// The copy workflow's callback, as the copy dialog's workflow declares it.
+        /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        private delegate void CopyState(COPY_STATE state, IntPtr handle, IntPtr param1, IntPtr param2);
+
+        [Fact]
+        public void BorrowedBookCopiedFromTheDeviceAfterItWasShownIsOnTheComputersBorrowedShelf()
+        {
+            DeviceLibraryVO primary = engine.Library;
+            DeviceLibraryVO device = engine.Device;
+            MainWindowViewModel vm = LoadedViewModel();
+            BookRecordVO copied = null;
+            EventHandler<BookRecordEventArgs> added = (s, e) => copied = e.BookRecord;
+            CopyState callback = (state, handle, param1, param2) => { };
+            CopyDataProxy copy = MainDataProxy.Instance.CopyDataProxy;
+            MainDataProxy.Instance.SetCurrentLibrary(device);
+            // As the shelves do when they take the focus back to the computer's books.
+            vm.LibraryBooks.Clear();
+            foreach (BookViewModel book in vm.PrimaryLibraryBooks)
+                vm.LibraryBooks.Add(book);
+            MainDataProxy.Instance.ApplicationVO.CurrentDeviceLibrary = primary;
+            vm.FilterBorrowed();
+            int before = vm.LibraryBooks.Count(b => vm.FilterBorrowedCallBack(b));
+
+            MainDataProxy.Instance.BookRecordAdded += added;
+            IntPtr workflow = copy.CreateCopyWorkflow(callback);
+            copy.StartCopyWorkflow(workflow, device.BookList.Single(b => b.Title == "Lent").Handle, primary.Handle, IntPtr.Zero);
+            copy.ReleaseCopyWorkflow(workflow);
+            MainDataProxy.Instance.BookRecordAdded -= added;
+            try
+            {
+                Assert.Contains(vm.LibraryBooks, b => b.Book == copied);
+                Assert.Equal("Bookshelves: Borrowed (" + (before + 1) + ")", vm.AllDataProperty);
+            }
+            finally
+            {
+                MainDataProxy.Instance.RemoveBookRecord(primary, copied);
+                File.Delete(copied.ContentURL.Substring("file://".Length));
             }
         }
 

@@ -8,8 +8,7 @@ using Xunit;
 namespace DE.Tests
 {
     /// <summary>
-    /// Opening books as the main window does. A book that opens goes on to ReaderVO's screen DPI,
-    /// which needs Windows, so an open book is checked through Engine.OpenReader instead.
+    /// Opening books as the main window does.
     /// </summary>
     [Collection("engine")]
     public class ReaderTests
@@ -31,7 +30,8 @@ namespace DE.Tests
 
             Assert.False(MainDataProxy.Instance.InitReader(ended));
             Assert.Equal(RET_CODE.RET_RECORD_CORE_EXPIRED, MainDataProxy.Instance.MainReaderDataProxy.ReaderVO.ErrorCode);
-            Engine.Call("reader_close", Engine.OpenReader(running));
+            Assert.True(MainDataProxy.Instance.InitReader(running));
+            MainDataProxy.Instance.MainReaderDataProxy.RequestCloseReader();
         }
 
         [Fact]
@@ -47,7 +47,20 @@ namespace DE.Tests
             MainDataProxy.Instance.FulfillmentDataProxy.AddPasshash("Jane Doe", "wrong");
             Assert.False(MainDataProxy.Instance.InitReader(book));
             MainDataProxy.Instance.FulfillmentDataProxy.AddPasshash("Jane Doe", "4111-22");
-            Engine.Call("reader_close", Engine.OpenReader(book));
+            Assert.True(MainDataProxy.Instance.InitReader(book));
+            MainDataProxy.Instance.MainReaderDataProxy.RequestCloseReader();
+        }
+
+        [Fact]
+        public void BookReadFromOutsideTheLibraryIsNotPutOnTheRecentList()
+        {
+            string path = engine.WriteBook("outside.epub", "text: page").Substring("file://".Length);
+
+            BookRecordVO book = MainDataProxy.Instance.InitReaderWithBookPath(path);
+            Assert.NotNull(book);
+            MainDataProxy.Instance.MainReaderDataProxy.RequestCloseReader();
+
+            Assert.DoesNotContain(book, MainDataProxy.Instance.GetPrimaryLibrary().RecentReadBookList);
         }
 
         [Fact]

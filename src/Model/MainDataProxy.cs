@@ -480,7 +480,8 @@ namespace DE.Model
             BookRecordVO book = e.Reader.CurrentBook;
 
             DeviceLibraryVO primaryLibrary = GetPrimaryLibrary();
-            primaryLibrary.AddBookToRecentReadBookList(book);
+            if (e.Reader.IsLaunchfromLibrary)
+                primaryLibrary.AddBookToRecentReadBookList(book);
  
             // Removing a new delegate instance works because delegate equality compares target and
             // method.

@@ -54,6 +54,7 @@ namespace DE.ViewModel
         private ObservableCollection<BookViewModel> _lastReadBook;
         private ObservableCollection<BookViewModel> _lastAddedBooks;
         private ObservableCollection<object> _userbookshelves;
+        private ObservableCollection<object> _mainMenuUserbookshelves;
         private ObservableCollection<object> _computerDevices;
         private string _allDataProperty = string.Empty;
         private string _unCheckedThumbnailViewButtonImage;
@@ -62,8 +63,8 @@ namespace DE.ViewModel
         private string _checkedListViewButtonImage;
         /// <summary>
         /// Handles of the library's built-in borrowed and purchased tags. The borrowed and
-        /// purchased filters compare each book's tag handles against these. OnLibraryLoaded takes
-        /// them from the library it loads, as a device's books carry that library's own tags.
+        /// purchased filters compare each book's tag handles against these. They are set in
+        /// AddSystemBookshelves.
         /// </summary>
         public IntPtr BorrowedTag;
         public IntPtr PurchasedTag;
@@ -145,6 +146,7 @@ namespace DE.ViewModel
             LastReadBook = new ObservableCollection<BookViewModel>();
             LastAddedBooks = new ObservableCollection<BookViewModel>();
             Userbookshelves = new ObservableCollection<object>();
+            MainMenuUserbookshelves = new ObservableCollection<object>();
             ComputerDevices = new ObservableCollection<object>();
 
             IList<SortComboboxItem> list = new List<SortComboboxItem>()
@@ -282,6 +284,16 @@ namespace DE.ViewModel
         {
             get { return this._userbookshelves; }
             private set { this._userbookshelves = value; }
+        }
+
+        /// <summary>
+        /// The same entries as Userbookshelves for the File menu, with a separator of its own: an
+        /// element can stand in one menu only.
+        /// </summary>
+        public ObservableCollection<object> MainMenuUserbookshelves
+        {
+            get { return this._mainMenuUserbookshelves; }
+            private set { this._mainMenuUserbookshelves = value; }
         }
 
         public ObservableCollection<object> ComputerDevices
@@ -441,10 +453,6 @@ namespace DE.ViewModel
                 }
                 LibraryBooks.Clear();
             }
-            BorrowedTag = DE.Model.Utils.RMSDK_API.library_getBorrowedTag(e.DeviceLibrary.Handle);
-            BorrowedTagVO.Handle = BorrowedTag;
-            PurchasedTag = DE.Model.Utils.RMSDK_API.library_getPurchasedTag(e.DeviceLibrary.Handle);
-            PurchasedTagVO.Handle = PurchasedTag;
 
 
             // The list is built before the splash closes. The window is then shown before the rows
@@ -503,15 +511,19 @@ namespace DE.ViewModel
         /// <summary>
         /// Adds the built-in shelves in the order they appear in the list: all, not read, borrowed,
         /// purchased, recently read, recently added. Only borrowed and purchased get native tag
-        /// handles, in OnLibraryLoaded. The others are matched by their display names.
+        /// handles. The others are matched by their display names.
         /// </summary>
         private void AddSystemBookshelves()
         {
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_ALLITEMS));
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_NOTREAD));
             BorrowedTagVO = new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_BORROWED);
+            BorrowedTag = DE.Model.Utils.RMSDK_API.library_getBorrowedTag(_mainDataProxy.CurrentLibrary.Handle);
+            BorrowedTagVO.Handle = BorrowedTag;
             this.LibraryTags.Add(BorrowedTagVO);
             PurchasedTagVO = new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_PURCHASED);
+            PurchasedTag = DE.Model.Utils.RMSDK_API.library_getPurchasedTag(_mainDataProxy.CurrentLibrary.Handle);
+            PurchasedTagVO.Handle = PurchasedTag;
             this.LibraryTags.Add(PurchasedTagVO);
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_RECENTLYREAD));
             this.LibraryTags.Add(new TagVO(SYSTEM_BOOKSHELF, Properties.Resources.STR_RECENTLYADDED));
@@ -820,6 +832,9 @@ namespace DE.ViewModel
             }
             this.Userbookshelves.Add(new Separator());
             this.Userbookshelves.Add(Properties.Resources.STR_NEWBOOKSHELF);
+            this.MainMenuUserbookshelves.Clear();
+            foreach (object item in this.Userbookshelves)
+                this.MainMenuUserbookshelves.Add(item is Separator ? new Separator() : item);
         }
         /// <summary>
         /// The "computer" entry is added only when at least one device is attached. With no devices

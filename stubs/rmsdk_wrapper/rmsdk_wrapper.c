@@ -5,8 +5,9 @@
  * plainest behaviour its callers need. All state is kept in memory for the process: the
  * computer's library (partition 0) with its records, tags and private data; when the environment
  * variable DE_DEVICE_FOLDER names a folder, one removable device whose library holds the books of
- * that folder; the computer's and the device's activation records; rights read from the book
- * file; readers over a book's text. A record's content URL is the file URL of the book's absolute
+ * that folder (both libraries have the same purchased and borrowed tags, which a purchased or
+ * borrowed book carries); the computer's and the device's activation records; rights read from
+ * the book file; readers over a book's text. A record's content URL is the file URL of the book's absolute
  * path ("file:///C:/Books/a.epub"), by which books are compared. Copying puts a book's file into
  * the other library's folder. Nothing is rendered, and every fulfilment is refused, as there is no
  * fulfilment server. On Windows, LIBRARY_LOADED of library_load and the answer to an activation's
@@ -435,13 +436,16 @@ void vendorItem_getNodeId(void *item, char *buf, unsigned *size) { (void)item; p
 
 /* ---- library ---- */
 
-/* Gives the library its purchased and borrowed tags the first time it is loaded. */
+/* Gives the library the purchased and borrowed tags, the same two for the computer's and the
+   device's library (the app keeps one pair for all), kept on the computer's library's list. */
 static void builtin_tags(library *l)
 {
-    if (!l->purchasedTag) {
-        l->purchasedTag = new_tag(l, "purchased");
-        l->borrowedTag = new_tag(l, "borrowed");
+    if (!lib.purchasedTag) {
+        lib.purchasedTag = new_tag(&lib, "purchased");
+        lib.borrowedTag = new_tag(&lib, "borrowed");
     }
+    l->purchasedTag = lib.purchasedTag;
+    l->borrowedTag = lib.borrowedTag;
 }
 
 int library_load(unsigned partition, void **handle)
@@ -473,7 +477,7 @@ unsigned library_getRecordsLength(library *l) { return (unsigned)l->nrecords; }
 record *library_getRecord(library *l, unsigned i) { return i < (unsigned)l->nrecords ? l->records[i] : NULL; }
 
 /* Adds the book at path (or URL) to l, under its file URL, without a message; a purchased or
-   borrowed book carries l's tag. */
+   borrowed book carries the purchased or borrowed tag. */
 static int add_record(library *l, const char *path, int type, record **added)
 {
     char url[4200];

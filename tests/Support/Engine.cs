@@ -51,6 +51,7 @@ namespace DE.Tests.Support
             proxy.TagAdded += (s, e) => { };
             proxy.TagRemoved += (s, e) => { };
             proxy.TagChanged += (s, e) => { };
+            proxy.ReaderClosed += (s, e) => { };
             Assert.True(proxy.LoadLibrary());
         }
 
@@ -126,7 +127,7 @@ namespace DE.Tests.Support
 
         /// <summary>
         /// Opens a reader on a library book through the app's own import, as ReaderVO.CreateReader
-        /// does (ReaderVO itself needs the Windows screen DPI).
+        /// does, for the classes that take a reader's handle.
         /// </summary>
         public static IntPtr OpenReader(BookRecordVO book)
         {
