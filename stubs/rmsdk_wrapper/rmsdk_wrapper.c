@@ -7,12 +7,13 @@
  * variable DE_DEVICE_FOLDER names a folder, one removable device whose library holds the books of
  * that folder (both libraries have the same purchased and borrowed tags, which a purchased or
  * borrowed book carries); the computer's and the device's activation records; rights read from
- * the book file; readers over a book's text. A record's content URL is the file URL of the book's absolute
- * path ("file:///C:/Books/a.epub"), by which books are compared. Copying puts a book's file into
- * the other library's folder. Nothing is rendered, and every fulfilment is refused, as there is no
- * fulfilment server. On Windows, LIBRARY_LOADED of library_load and the answer to an activation's
- * credentials or chosen account are posted to the calling thread's message loop, as the app
- * expects them after the call returns; without a loop (Linux, the tests) they are sent at once.
+ * the book file; readers over a book's text. A record's content URL is the file URL of the
+ * book's absolute path ("file:///C:/Books/a.epub"), by which books are compared. Copying puts a
+ * book's file into the other library's folder. Nothing is rendered, and every fulfilment is
+ * refused, as there is no fulfilment server. On Windows, LIBRARY_LOADED of library_load and the
+ * answer to an activation's credentials or chosen account are posted to the calling thread's
+ * message loop, as the app expects them after the call returns; without a loop (Linux, the
+ * tests) they are sent at once.
  *
  * Books are plain text files of "key: value" lines, read when a record is added (licence) and
  * when its metadata is set:
