@@ -163,7 +163,7 @@ namespace Chatter
                 // centred half of the viewport: a 800x600 viewport at (0,0) gives a 400x300 page
                 // rectangle at (200,150).
                 tempRect.Scale(0.5, 0.5);
-                tempRect.Offset(0.25 * m_viewportRect.Width, 0.25 * m_viewportRect.Height);
+                tempRect.Offset(0.5 * m_viewportRect.X + 0.25 * m_viewportRect.Width, 0.5 * m_viewportRect.Y + 0.25 * m_viewportRect.Height);
                 m_mainPage.PageRectange = tempRect;
             }
         }
@@ -267,13 +267,12 @@ namespace Chatter
         }
 
         /// <summary>
-        /// Calling this always throws; it relies on callers not asking for a clickable point.
+        /// Returns the centre of the viewport rectangle as the clickable point.
         /// </summary>
         protected override Point GetClickablePointCore()
         {
-            // This method will not be invoked because IsOffscreenCore
-            // returns false.
-            throw new ArgumentException("In ContentImageAutomationPeer.GetClickablePointCore().");
+            // IsOffscreenCore returns false, so clients may ask for this point.
+            return new Point(m_viewportRect.X + m_viewportRect.Width / 2, m_viewportRect.Y + m_viewportRect.Height / 2);
         }
 
         protected override string GetHelpTextCore()
@@ -422,6 +421,10 @@ namespace Chatter
         /// </summary>
         public ITextRangeProvider[] GetSelection()
         {
+            if (null == this.pageRange)
+            {
+                return new ITextRangeProvider[0];
+            }
             DETextRange detr = (DETextRange)(this.pageRange.Clone());
             detr.CurrentPage = m_mainPage;
             ITextRangeProvider[] ret = { detr };
