@@ -138,11 +138,11 @@ namespace DE.Model
                     // navigation matrix to a fresh Matrix2D.
                     if (ReaderVO.PagingMode == DE.Model.Utils.PAGING_MODE.PM_SCROLL_PAGES)
                         {
-                            NavigateToPagePosition(ReaderVO.PagePosition);
+                            resetNavigateMatrixToPagePosition(ReaderVO.PagePosition);
                         }
                     else if (ReaderVO.PagingMode == DE.Model.Utils.PAGING_MODE.PM_HARD_PAGES)
                         {
-                            NavigateToPagePosition(ReaderVO.PagePosition);
+                            resetNavigateMatrixToPagePosition(ReaderVO.PagePosition);
                             SetNavigateMatrix(new DE.Model.Utils.Matrix2D());
                         }
                     break;
