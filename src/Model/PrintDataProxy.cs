@@ -141,7 +141,9 @@ namespace DE.Model
                     }
                     catch ( Exception e )
                     {
-                        Console.WriteLine( "PrintDocument" );
+                        Console.WriteLine( "PrintDocument: " + e.Message );
+                        DialogFactory.FailtoPrint();
+                        return;
                     }
 
                     // The window stays disabled until one of the writer handlers re-enables it.
