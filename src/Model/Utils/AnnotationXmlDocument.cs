@@ -50,9 +50,9 @@ namespace DE.Model.Utils
         {
             XmlElement element = CreateElement(ROOT_ELEMENT);
 
-            if (FirstChild != null)
+            if (DocumentElement != null)
             {
-                ReplaceChild(element, FirstChild);
+                ReplaceChild(element, DocumentElement);
             }
             else
             {
