@@ -29,6 +29,7 @@ namespace DE.Tests
         {
             Assert.Equal("C:\\My Books\\a b.pdf", ModelUtils.GetRawPath("file:///C:/My%20Books/a%20b.pdf"));
             Assert.Equal("C:", ModelUtils.GetRawPath("C:"));
+            Assert.Equal("C:\\Books\\a.pdf", ModelUtils.GetRawPath("C:\\Books\\a.pdf"));
         }
 
         [Theory]

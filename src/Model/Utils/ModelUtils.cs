@@ -62,7 +62,7 @@ namespace DE.Model.Utils
         public static string GetRawPath(string url)
         {
             int filePrefixIndex = "file:///".Length;
-            if (url.Length >= filePrefixIndex)
+            if (url.StartsWith("file:///", StringComparison.OrdinalIgnoreCase))
             {
                 string path = url.Substring(filePrefixIndex, url.Length - "file:///".Length);
                 path = HttpUtility.UrlDecode(path);
@@ -250,7 +250,7 @@ namespace DE.Model.Utils
             FileInfo fileInfo;
             //never directly LoadBitmapFile(uri)
             //Since BitmapImage will not release the actually file resource by itself
-            using (var reader = new BinaryReader(File.Open(uri, FileMode.Open)))
+            using (var reader = new BinaryReader(File.Open(uri, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 fileInfo = new FileInfo(uri);
                 bytes = reader.ReadBytes((int)fileInfo.Length);
