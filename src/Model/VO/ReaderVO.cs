@@ -113,7 +113,7 @@ namespace DE.Model.VO
 		CurrentPageLinkItemList.Clear();
 	    }
 
-	    CurrentPageBookmarkList.Clear();
+	    CurrentPageBookmarkList?.Clear();
 
 	    ActivatedHighlightRangeList.Clear();
 	}
