@@ -104,11 +104,13 @@ namespace DE.View.Activation
         }
 
         /// <summary>
-        /// actVO must be set here. ActivationListView_Loaded checks the preselected radio button,
-        /// which sets actVO through RadioButton_Checked.
+        /// Does nothing while no account is chosen. ActivationListView_Loaded checks the
+        /// preselected radio button, which sets actVO through RadioButton_Checked.
         /// </summary>
         public void Next(DeviceActivationWorkflow aw)
         {
+            if (this.actVO == null) return;
+
             aw.Next(this.actVO.UserID);
         }
 
