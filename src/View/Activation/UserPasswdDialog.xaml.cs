@@ -177,6 +177,8 @@ namespace DE.View.Activation
                     break;
                 case ACT_TYPE.ON_DEMAND_UPGRADE:
                     this.AnonCheckBox.Visibility = Visibility.Collapsed;
+                    this.AnonCheckBox.IsChecked = false;
+                    AnonCheckBox_Click(this.AnonCheckBox, null);
                     // Upgrade is locked to entry 0 of the vendor list, and the vendor cannot be
                     // changed.
                     this.eBookVendorComboBox.SelectedIndex = 0;
