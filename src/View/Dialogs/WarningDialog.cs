@@ -169,6 +169,12 @@ namespace DE.View.Dialogs
 
         #region Override methods
 
+        protected override void OnClosed(EventArgs e)
+        {
+            Dispose();
+            base.OnClosed(e);
+        }
+
         protected override AutomationPeer OnCreateAutomationPeer()
         {
             // Title and content are joined with no separator in the text given to the automation
