@@ -307,6 +307,7 @@ namespace DE.View
             //unregister some events
             _highContrastDetector.HighContrastStatusChanged -= new EventHandler<HighContrastEventArgs>(HighContrastChanged);
             _readerDataProxy.CursorChanged -= new EventHandler<CursorEventArgs>(CursorChanged);
+            _readerDataProxy.ScreenPositionChanged -= new EventHandler(Reader_ScreenPositionChanged);
 
             this._readerDataProxy.ReaderVO.PropertyChanged -= new PropertyChangedEventHandler(readerVOPropertyChanged);
             ContentArea.ContentRenderer.MouseLeftButtonDown -= new MouseButtonEventHandler(ContentArea_MouseDown);
