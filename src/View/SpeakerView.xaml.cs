@@ -49,6 +49,8 @@ namespace DE.View
         }
         public void Start()
         {
+            _viewModel.speakerStopped -= speakerStopped;
+            _viewModel.speakerStopped += speakerStopped;
             _viewModel.Init();
             // createTimer must run before PlayPauseResume, since startTimer and stopTimer use
             // autoHideTimer without a null check.
