@@ -398,10 +398,11 @@ namespace DE.View.Utils
 					itemVM = new BookmarkItemViewModel(item);
 
 					// A rebuild creates new view models, so the one wrapping the bookmark that was
-					// being renamed is put back into title-edit mode; the old reference is kept.
+					// being renamed is put back into title-edit mode and becomes the tracked item.
 					if (vo == item)
 					{
 						itemVM.TitleEditable = true;
+						CurrentEditableItem = itemVM;
 						flag = true;
 					}
 
