@@ -102,8 +102,8 @@ namespace DE.View.Utils
             }
 
             // This Command is a separate property registered on this class, so base.OnClick does
-            // not run it. It runs here whether or not IsDisable is set.
-            if (Command != null)
+            // not run it. It runs here only when IsDisable is not set.
+            if (!IsDisable && Command != null)
             {
                 // A routed command starts routing at CommandTarget. When that is null, it starts
                 // at the element with keyboard focus.
