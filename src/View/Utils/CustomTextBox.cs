@@ -28,8 +28,8 @@ namespace DE.View.Utils
 
         static CustomTextBox()
         {
-            FontColorProperty = DependencyProperty.Register("FontColor", typeof(Color), typeof(CustomTextBox), new PropertyMetadata(DefaultFontColor));
-            BackgroundColorProperty = DependencyProperty.Register("BackgroundColor", typeof(Color), typeof(CustomTextBox), new PropertyMetadata(DefaultBackgroundColor));
+            FontColorProperty = DependencyProperty.Register("FontColor", typeof(Color), typeof(CustomTextBox), new PropertyMetadata(DefaultFontColor, (d, e) => ((CustomTextBox)d).update()));
+            BackgroundColorProperty = DependencyProperty.Register("BackgroundColor", typeof(Color), typeof(CustomTextBox), new PropertyMetadata(DefaultBackgroundColor, (d, e) => ((CustomTextBox)d).update()));
         }
 
         #region member
@@ -54,8 +54,8 @@ namespace DE.View.Utils
         }
 
         /// <summary>
-        /// update also runs on every render so colour changes made through FontColor and
-        /// BackgroundColor take effect without a property-changed callback.
+        /// update also runs on every render; changes to FontColor and BackgroundColor are
+        /// applied by their property-changed callbacks.
         /// </summary>
         protected override void OnRender(DrawingContext drawingContext)
         {
