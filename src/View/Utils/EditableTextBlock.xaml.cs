@@ -45,7 +45,7 @@ namespace DE.View.Utils
         /// 입력가능한 최대 문자 수
         /// </summary>
         public static readonly DependencyProperty MaxLengthProperty =
-            DependencyProperty.Register("MaxLengthProperty", typeof(int), typeof(EditableTextBlock), new PropertyMetadata(OnMaxLengthChanged));
+            DependencyProperty.Register("MaxLength", typeof(int), typeof(EditableTextBlock), new PropertyMetadata(OnMaxLengthChanged));
         #endregion
 
         #region constructor
@@ -107,9 +107,10 @@ namespace DE.View.Utils
         private static void OnIsApplyTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             EditableTextBlock obj = (EditableTextBlock)sender;
-            // Only a change to true applies the text. The callback fires only on change, so the
+            // Only a change to true applies the text, and only while editable, since the TextBox
+            // holds current text only then. The callback fires only on change, so the
             // owner must reset the property to false before it can force another apply.
-            if (obj.IsApplyText == true)
+            if (obj.IsApplyText == true && obj.Editable)
             {
                 obj.ApplyText();
             }
