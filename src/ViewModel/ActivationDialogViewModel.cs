@@ -20,13 +20,13 @@ namespace DE.ViewModel
             {
                 return _currentDialog;
             }
-            // Setting null unsubscribes from the old dialog but keeps it as CurrentDialog, so the
+            // Setting null is ignored: the old dialog stays CurrentDialog and subscribed, so the
             // properties below keep reading from it.
             set
             {
                 if (_currentDialog == value)
                     return;
-                if (_currentDialog != null)
+                if (_currentDialog != null && value != null)
                 {
                     _currentDialog.UIStatusChanged -= onUIStatusChanged;
                 }
