@@ -113,7 +113,7 @@ namespace DE.ViewModel
                     return;
 
                 // Detach from the old dialog so it cannot refresh the buttons later.
-                if (_currentDialog != null)
+                if (_currentDialog != null && value != null)
                 {
                     _currentDialog.UIStatusChanged -= onUIStatusChanged;
                 }
