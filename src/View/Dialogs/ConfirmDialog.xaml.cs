@@ -49,6 +49,12 @@ namespace DE.View.Dialogs
 			_highContrastDetector.HighContrastStatusChanged -= HighContrastChanged;
         }
 
+        protected override void OnClosed(System.EventArgs e)
+        {
+            Dispose();
+            base.OnClosed(e);
+        }
+
         #region 初始化
 
         private void Window_SourceInitialized(object sender, System.EventArgs e)
