@@ -31,7 +31,7 @@ namespace DE.ViewModel
 
                 // Unsubscribing from the old dialog keeps it from updating buttons after it is
                 // replaced.
-                if (_currentDialog != null)
+                if (_currentDialog != null && value != null)
                 {
                     _currentDialog.UIStatusChanged -= onUIStatusChanged;
                 }
