@@ -1113,7 +1113,6 @@ namespace DE.View
             AnnotationVO anno = ContentArea.RightClickedAnnotation;
             if (anno != null && !anno.IsVisible)
             {
-                // Issue 11229: Right cilck on highlight, then choose add note option that the selected text has been cancelled.
                 anno.IsNoteEditing = true;
 
                 anno.Activate();
