@@ -17,7 +17,7 @@ namespace DE.Tests.Support
 {
     public static class WpfStandIn
     {
-        private const string CollectionView = "System.ComponentModel.ICollectionView, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35";
+        private const string CollectionViewInterface = "System.ComponentModel.ICollectionView, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35";
 
         /// <summary>
         /// "assembly|type|members": a type starting with "struct " is a value type, with
@@ -40,7 +40,7 @@ namespace DE.Tests.Support
             // The library window's view model: its sort list, default view, high-contrast check and
             // shelf menu separator.
             "PresentationFramework|System.Windows.Data.CollectionView|.ctor:System.Collections.IEnumerable",
-            "PresentationFramework|System.Windows.Data.CollectionViewSource|static GetDefaultView:System.Object=" + CollectionView,
+            "PresentationFramework|System.Windows.Data.CollectionViewSource|static GetDefaultView:System.Object=" + CollectionViewInterface,
             "PresentationFramework|System.Windows.SystemParameters|static get_HighContrast=System.Boolean",
             "PresentationFramework|System.Windows.SystemColors|static get_ControlColor=System.Windows.Media.Color",
             "PresentationCore|struct System.Windows.Media.Color|",
@@ -172,7 +172,7 @@ namespace DE.Tests.Support
         {
             private readonly IEnumerable source;
 
-            public DefaultView(IEnumerable source) : base(Type.GetType(CollectionView))
+            public DefaultView(IEnumerable source) : base(Type.GetType(CollectionViewInterface))
             {
                 this.source = source;
             }
