@@ -101,7 +101,7 @@ namespace DE.View
             Hyperlink desLink = new Hyperlink(run);
             // The link cannot take keyboard focus; it opens only through its Click handler.
             desLink.Focusable = false;
-            desLink.Click += new RoutedEventHandler(h_Click);
+            desLink.Click += new RoutedEventHandler(ThirdPartyLink_Click);
             paragraph.Inlines.Add(desLink);
             paragraph.Inlines.Add(".");
             document.Blocks.Add(paragraph);
@@ -140,7 +140,7 @@ namespace DE.View
         /// Opens the same address that the patent page shows, through the shell's default handler
         /// for the URL.
         /// </summary>
-        private void h_Click(object sender, RoutedEventArgs e)
+        private void ThirdPartyLink_Click(object sender, RoutedEventArgs e)
         {
             Process.Start("http://www.vendor.example/go/thirdparty");
         }

@@ -88,18 +88,18 @@ namespace DE.View
         /// </summary>
         private void UpdateHighContrast()
         {
-            var newUri = new ResourceDictionary();
+            var dictionary = new ResourceDictionary();
             switch (HighContrastDetector.Instance.Status)
             {
                 case HIGH_CONTRAST_STATUS.NONE:
-                    newUri.Source = new Uri("View\\Resources\\ReadingViewNavigationPanelNormal.xaml", UriKind.Relative);
+                    dictionary.Source = new Uri("View\\Resources\\ReadingViewNavigationPanelNormal.xaml", UriKind.Relative);
                     break;
                 case HIGH_CONTRAST_STATUS.BLACK:
                 case HIGH_CONTRAST_STATUS.WHITE:
-                    newUri.Source = new Uri("View\\Resources\\ReadingViewNavigationPanelHC.xaml", UriKind.Relative);
+                    dictionary.Source = new Uri("View\\Resources\\ReadingViewNavigationPanelHC.xaml", UriKind.Relative);
                     break;
             }
-            Resources = newUri;
+            Resources = dictionary;
             switch (HighContrastDetector.Instance.Status)
             {
                 case HIGH_CONTRAST_STATUS.NONE:

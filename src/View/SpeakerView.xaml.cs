@@ -246,26 +246,26 @@ namespace DE.View
         {
             // Replacing Resources with a new dictionary drops the previous theme's entries, so
             // each theme file must define every key the view uses.
-            var newUri = new ResourceDictionary();
+            var dictionary = new ResourceDictionary();
             switch (_highContrastDetector.Status)
             {
                 case HIGH_CONTRAST_STATUS.NONE:
-                    newUri.Source =
+                    dictionary.Source =
                             new Uri("View\\Resources\\SpeakerViewResourcesNormal.xaml", UriKind.Relative);
                     break;
                 case HIGH_CONTRAST_STATUS.BLACK:
-                    newUri.Source =
+                    dictionary.Source =
                             new Uri("View\\Resources\\SpeakerViewResourcesHCBlack.xaml",
                                     UriKind.Relative);
                     break;
                 case HIGH_CONTRAST_STATUS.WHITE:
-                    newUri.Source =
+                    dictionary.Source =
                             new Uri("View\\Resources\\SpeakerViewResourcesHCWhite.xaml",
                                     UriKind.Relative);
                     break;
             }
 
-            Resources = newUri;
+            Resources = dictionary;
         }
         #endregion
     }

@@ -201,12 +201,12 @@ namespace DE.View.Activation
                 return null;
             // Relies on the radio button being the direct child of the item's ContentPresenter, as
             // the DataTemplate sets up; any wrapper added there makes this return null.
-            ContentPresenter cp2 = VisualTreeHelper.GetParent(c) as ContentPresenter;
+            ContentPresenter contentPresenter = VisualTreeHelper.GetParent(c) as ContentPresenter;
 
-            if (cp2 == null)
+            if (contentPresenter == null)
                 return null;
 
-            return cp2.Content as DE.Model.VO.ActivationVO;
+            return contentPresenter.Content as DE.Model.VO.ActivationVO;
         }
 
         private ListViewItem findListViewItem(DE.Model.VO.ActivationVO actVO)

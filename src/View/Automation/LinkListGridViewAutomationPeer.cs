@@ -49,10 +49,10 @@ namespace DE.View.Automation
         {
             string retString = string.Empty;
 
-            List<AutomationPeer> AC = GetChildrenCore();
-            if ((AC != null) && (AC.Count > 0) && (AC[0] != null))
+            List<AutomationPeer> children = GetChildrenCore();
+            if ((children != null) && (children.Count > 0) && (children[0] != null))
             {
-                GridViewCellAutomationPeer gcap = AC[0] as GridViewCellAutomationPeer;
+                GridViewCellAutomationPeer gcap = children[0] as GridViewCellAutomationPeer;
                 // This is an exact type check, so subclasses of ContentPresenter are not read.
                 if (gcap != null && gcap.Owner != null && gcap.Owner.GetType() == typeof(ContentPresenter))
                 {

@@ -26,25 +26,25 @@ namespace DE.View.Automation
             // Adding Title
             if (children != null && children.Count > 5 && children[3] != null && children[5] != null)
             {
-                TextBlockAutomationPeer authorAP = children[3] as TextBlockAutomationPeer;
-                TextBlock authorBlock;
-                if (authorAP != null && authorAP.Owner != null)
+                TextBlockAutomationPeer titlePeer = children[3] as TextBlockAutomationPeer;
+                TextBlock textBlock;
+                if (titlePeer != null && titlePeer.Owner != null)
                 {
-                    authorBlock = authorAP.Owner as TextBlock;
-                    if (authorBlock != null)
+                    textBlock = titlePeer.Owner as TextBlock;
+                    if (textBlock != null)
                     {
-                        contentName += authorBlock.Text;
+                        contentName += textBlock.Text;
                     }
                 }
 
                 // If child 5 is not a TextBlock peer, the name is only child 3's text.
-                TextBlockAutomationPeer publisherAP = children[5] as TextBlockAutomationPeer;
-                if (publisherAP != null && publisherAP.Owner != null)
+                TextBlockAutomationPeer authorPeer = children[5] as TextBlockAutomationPeer;
+                if (authorPeer != null && authorPeer.Owner != null)
                 {
-                    authorBlock = publisherAP.Owner as TextBlock;
-                    if (authorBlock != null && authorBlock.Text != null)
+                    textBlock = authorPeer.Owner as TextBlock;
+                    if (textBlock != null && textBlock.Text != null)
                     {
-                        contentName = contentName + " by " + authorBlock.Text;
+                        contentName = contentName + " by " + textBlock.Text;
                     }
                 }
             }

@@ -476,13 +476,13 @@ namespace DE.View.Dialogs
 
         public static void DeviceUnpluggedAct()
         {
-            WarningDialog deviceUnpluggedErase = new WarningDialog()
+            WarningDialog deviceUnpluggedAct = new WarningDialog()
             {
                 Width = 445.0,
                 TitleTxt = LocalResources.SystemDialogRes.STR_DEVICE_UNPLUGGED_ACT_TITLE,
                 ContentTxt = LocalResources.SystemDialogRes.STR_DEVICE_UNPLUGGED_CONTENT,
             };
-            deviceUnpluggedErase.ShowDialog();
+            deviceUnpluggedAct.ShowDialog();
         }
     }
 }

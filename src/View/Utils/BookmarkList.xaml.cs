@@ -376,7 +376,7 @@ namespace DE.View.Utils
 		/// </summary>
 		private void UpdateBookmarkList()
 		{
-			bool flag = false;
+			bool isEditableItemRestored = false;
 			BookmarkItemViewModel itemVM;
 			BookmarkVOBase vo = null;
 
@@ -403,7 +403,7 @@ namespace DE.View.Utils
 					{
 						itemVM.TitleEditable = true;
 						CurrentEditableItem = itemVM;
-						flag = true;
+						isEditableItemRestored = true;
 					}
 
 					_bookmarkItemList.Add(itemVM);
@@ -414,7 +414,7 @@ namespace DE.View.Utils
 			list.ItemsSource = _bookmarkItemList;
 
 			// Clear vo
-			if (flag == false)
+			if (isEditableItemRestored == false)
 			{
 				CurrentEditableItem = null;
 			}

@@ -493,21 +493,21 @@ namespace DE.View.Utils
             Point mousePosition = Mouse.GetPosition(this);
             if (OpeatingNotePanelViewModel != null && OpeatingNotePanelViewModel.isResizing)
             {
-                double p;
-                double q;
+                double newWidth;
+                double newHeight;
                 
                 // The new size is the size at drag start plus the mouse travel since then. Using
                 // the original values rather than adding per-event deltas avoids drift.
-                p = mousePosition.X - OriginalMousePosition.X + OriginalSize.Width;
-                q = mousePosition.Y - OriginalMousePosition.Y + OriginalSize.Height;
+                newWidth = mousePosition.X - OriginalMousePosition.X + OriginalSize.Width;
+                newHeight = mousePosition.Y - OriginalMousePosition.Y + OriginalSize.Height;
                 // A new width is accepted only if it stays positive and keeps the right edge
                 // inside the canvas; otherwise the last valid width is kept. Height follows the
                 // same rule. Example: start width 200, with the mouse moved 40 to the right, gives
-                // p = 240.
-                if (OpeatingNotePanelViewModel.NotePanelMargin.Left + p <= this.ActualWidth && p > 0) 
-                    OpeatingNotePanelViewModel.NotePanelWidth = p;
-                if (OpeatingNotePanelViewModel.NotePanelMargin.Top + q <= this.ActualHeight && q > 0)
-                    OpeatingNotePanelViewModel.NotePanelHeight = q;
+                // newWidth = 240.
+                if (OpeatingNotePanelViewModel.NotePanelMargin.Left + newWidth <= this.ActualWidth && newWidth > 0) 
+                    OpeatingNotePanelViewModel.NotePanelWidth = newWidth;
+                if (OpeatingNotePanelViewModel.NotePanelMargin.Top + newHeight <= this.ActualHeight && newHeight > 0)
+                    OpeatingNotePanelViewModel.NotePanelHeight = newHeight;
             }
             else if (OpeatingNotePanelViewModel != null && OpeatingNotePanelViewModel.isMoving)
             {
