@@ -52,7 +52,7 @@ namespace DE.View
             a.To = 0;
             // The duration is proportional to the distance. For example, from Y = -53 to 0 takes
             // 53 × 3 = 159 ms.
-            a.Duration = new Duration(TimeSpan.FromMilliseconds((double)(a.To - a.From).Value * TimePerPixel));
+            a.Duration = new Duration(TimeSpan.FromMilliseconds((a.To - a.From).Value * TimePerPixel));
             // HoldEnd keeps the animated value after the animation ends. A later local set of Y
             // stays hidden until another animation replaces this one.
             a.FillBehavior = FillBehavior.HoldEnd;
@@ -67,7 +67,7 @@ namespace DE.View
             DoubleAnimation a = new DoubleAnimation();
             a.From = this.Y;
             a.To = -HEIGHT;
-            a.Duration = new Duration(TimeSpan.FromMilliseconds((double)(a.From - a.To).Value * TimePerPixel));
+            a.Duration = new Duration(TimeSpan.FromMilliseconds((a.From - a.To).Value * TimePerPixel));
             a.FillBehavior = FillBehavior.HoldEnd;
             this.BeginAnimation(YProperty, a);
         }

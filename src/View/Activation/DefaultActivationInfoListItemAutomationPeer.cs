@@ -41,11 +41,11 @@ namespace DE.View.Activation
                     // checked suffix.
                     if (owner == null || owner.IsChecked != true)
                     {
-                        name += string.Concat(LocalResources.ActivationRes.STR_CHANGEDEFAULTACCOUNT_ITEM_UNCHECKED_AUTO);
+                        name += LocalResources.ActivationRes.STR_CHANGEDEFAULTACCOUNT_ITEM_UNCHECKED_AUTO;
                     }
                     else
                     {
-                        name += string.Concat(LocalResources.ActivationRes.STR_CHANGEDEFAULTACCOUNT_ITEM_CHECKED_AUTO);
+                        name += LocalResources.ActivationRes.STR_CHANGEDEFAULTACCOUNT_ITEM_CHECKED_AUTO;
                     }
                 }
             }

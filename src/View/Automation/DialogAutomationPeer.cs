@@ -13,7 +13,7 @@ namespace DE.View.Automation
         public DialogAutomationPeer(System.Windows.Window owner)
             : base(owner)
         {
-            window = (System.Windows.Window)owner;
+            window = owner;
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace DE.View.Automation
         }
 
         /// <summary>
-        /// Reports list rows to automation clients as data items.
+        /// Reports the last read list itself to automation clients as a data item.
         /// </summary>
         AutomationControlType IViewAutomationPeer.GetAutomationControlType()
         {
@@ -73,7 +73,7 @@ namespace DE.View.Automation
                     break;
                 else if (child != null)
                 {
-                    child = GetVisualChild<T>(child) as Visual;
+                    child = GetVisualChild<T>(child);
                     if (child != null && child.GetType() == typeof(T))
                         break;
 
@@ -100,7 +100,7 @@ namespace DE.View.Automation
                 }
                 else if (child != null)
                 {
-                    child = GetVisualChild<T>(child, title) as Visual;
+                    child = GetVisualChild<T>(child, title);
                     if (child != null && child.GetType() == typeof(T))
                         break;
 
@@ -117,10 +117,10 @@ namespace DE.View.Automation
         {
 
             GridViewCellAutomationPeer result = null;
-            ConstructorInfo[] helpers = typeof(GridViewCellAutomationPeer).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (helpers != null && helpers.Length == 2)
+            ConstructorInfo[] constructors = typeof(GridViewCellAutomationPeer).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (constructors != null && constructors.Length == 2)
             {
-                result = helpers[1].Invoke(new object[] { owner, peer }) as GridViewCellAutomationPeer;
+                result = constructors[1].Invoke(new object[] { owner, peer }) as GridViewCellAutomationPeer;
             }
             return result;
         }
@@ -146,7 +146,7 @@ namespace DE.View.Automation
                     {
                         TextBlock textb = GetVisualChild<TextBlock>(cellPeer.Owner);
                         if (textb != null)
-                            name += textb.Text + "";
+                            name += textb.Text;
                         textb = GetVisualChild<TextBlock>(cellPeer.Owner, textb);
                         if (textb != null && textb.Text != null)
                         {
