@@ -79,7 +79,7 @@ namespace DE.View
         }
 
         /// <summary>
-        /// return whether shift focus to TOC.
+        /// return whether to shift focus to the reading content.
         /// </summary>
         /// <param name="isForward"></param>
         /// <returns></returns>
@@ -100,13 +100,13 @@ namespace DE.View
 
                 return false;
             }
-            else if (returnStatus == -1)//empty search string
+            else if (returnStatus == -1)//match found
             {
                 //clear  possible alert.
                 HidePopUpAlert();
 
-                // Only an empty search string gives true, and the caller takes true as moving
-                // focus to the TOC.
+                // Only a found match gives true, and the caller takes true as moving focus to
+                // the reading content.
                 return true;
             }
           

@@ -120,7 +120,7 @@ namespace DE.View.Activation
                     break;
             }
 
-            //set focus to the error description, so that when screenreader launches it will read the error description.
+            //set focus to the error title, so that when screenreader launches it will read the error.
             Timer.Interval = new TimeSpan(0, 0, 0, 0, 200);
             // The handler removes itself on its first tick, so each ShowError call gives one focus
             // change after 200 ms.

@@ -31,7 +31,7 @@ namespace DE.View.Activation
         private string _bookName = null;
         private bool _isInErrorState = false;
         public bool _isAnonActivate = false; //True in case of Anonymous for NO password to Anon Activate
-        private bool IsAnonUpgrade = false; //True if we need to upgrade device or authorize computer
+        private bool IsAnonUpgrade = false; //True only when upgrading the device (ON_DEMAND_UPGRADE_DEVICE)
         private bool _canGoback = false;
         private string _nextButtonText = ActivationRes.STR_AUTHORIZE_BUTTON_LABEL;
         private string _adobeID = null;

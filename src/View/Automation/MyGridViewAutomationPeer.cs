@@ -113,7 +113,7 @@ namespace DE.View.Automation
 
         /// <summary>
         /// Row name is "&lt;column 1 text&gt; by &lt;column 2 text&gt;". Column 0 is skipped, and
-        /// rows with three or fewer cells get an empty name.
+        /// rows with fewer than three cells get an empty name.
         /// </summary>
         protected override string GetNameCore()
         {

@@ -90,7 +90,7 @@ namespace DE.View.Dialogs
         }
 
         /// <summary>
-        /// Called when the window's internal window handle gets invalidated.
+        /// Called once the window's native handle has been created.
         /// </summary>
         /// <param name="sender">Originator of the Event.</param>
         /// <param name="e">A EventArgs that contains the event data.</param>
