@@ -62,7 +62,7 @@ namespace DE.Model
 
             // The version string is read only once, at construction, after rmsdk_init has run;
             // VersionInfo returns this cached value.
-            _versionInfo = ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(GetMutableString));
+            _versionInfo = ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(GetVersionInfo));
             // The delegate is stored in _callback so the garbage collector cannot reclaim it while
             // the native SDK still holds the function pointer; a collected delegate would crash on
             // the next native event.
@@ -70,7 +70,7 @@ namespace DE.Model
             _vendorList = VendorDataProxy.VendorList;
         }
 
-        private static void GetMutableString(byte[] buffer, ref uint size)
+        private static void GetVersionInfo(byte[] buffer, ref uint size)
         {
             RMSDK_API.de_getVersionInfo(buffer, ref size);
         }
@@ -92,12 +92,12 @@ namespace DE.Model
                 DialogFactory.AddInvalidTypeBook();
                 return false;
             }
-            string book = ModelUtils.GetFileName(filePath);
+            string fileName = ModelUtils.GetFileName(filePath);
             string rawpath = ModelUtils.GetRawPath(ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(GetPrimaryLibDocumentFolderURL)));
 
             // An empty file name or one that fails the check against the library's document folder
             // shows the invalid-name dialog and returns false.
-            if (book != "" && ModelUtils.CheckFileValid(book, rawpath))
+            if (fileName != "" && ModelUtils.CheckFileValid(fileName, rawpath))
             {
                 byte[] c_filePath = Encoding.UTF8.GetBytes(filePath + "\0");
                 RET_CODE ret = RMSDK_API.library_addRecord(GetPrimaryLibrary().Handle, c_filePath, t);
@@ -133,7 +133,7 @@ namespace DE.Model
             }
             else
             {
-                DialogFactory.AddInvalidNameBook(book);
+                DialogFactory.AddInvalidNameBook(fileName);
             }
 
 
@@ -230,15 +230,15 @@ namespace DE.Model
             string rawpath = ModelUtils.GetRawPath(ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(GetPrimaryLibDocumentsURL)));
             // Suffix length is five characters for EPUB (".epub") and four for other types
             // (".pdf").
-            int strlen = ModelUtils.GetBookType(bookPath) == RECORD_TYPE.EPUB ? 5 : 4;
-            string sufix = bookPath.Substring(bookPath.Length - strlen, strlen);
+            int suffixLength = ModelUtils.GetBookType(bookPath) == RECORD_TYPE.EPUB ? 5 : 4;
+            string sufix = bookPath.Substring(bookPath.Length - suffixLength, suffixLength);
             string outpath = rawpath + ModelUtils.GetFileName(bookPath);
             // Each clash replaces the suffix with the copy marker plus the suffix, e.g. "a.pdf"
             // becomes "a" + marker + ".pdf", and the marker builds up again until the name is
             // free.
             while (ModelUtils.CheckFileExist(outpath))
             {
-                outpath = outpath.Substring(0, outpath.Length - strlen) + ModelRes.STR_COPYFILESUFFIX + sufix;
+                outpath = outpath.Substring(0, outpath.Length - suffixLength) + ModelRes.STR_COPYFILESUFFIX + sufix;
             }
             try
             {
@@ -327,7 +327,7 @@ namespace DE.Model
 
                     Console.WriteLine("LIBRARY_RECORD_ADDED");
                     dlhandle = param1;
-                    DeviceLibraryVO dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    DeviceLibraryVO library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     
 
                     IntPtr rechandle = param2;
@@ -337,70 +337,70 @@ namespace DE.Model
                     BookRecordVO book = new BookRecordVO(rechandle); //bookrecord for the book that is added
                     book.InitData(); //create the tag list and meta data observable collections and...
                     book.LibHandle = dlhandle;
-                    dlvo2.BookList.Add(book); //...add it to the main library (default book list)
+                    library.BookList.Add(book); //...add it to the main library (default book list)
 
                     book.SetMetaData(); //set the metadata in observable collection
                     book.UpdateMetaData(); //update the observable collection with data from the bookrecord
                     book.SetTagList(dlhandle); //set the tag list observable collection
                     book.UpdateTagList(); //update the observable collection
-                    dlvo2.AssignBookPermissionState(book);
-                    BookRecordAdded(this, new BookRecordEventArgs(dlvo2, book));                 
+                    library.AssignBookPermissionState(book);
+                    BookRecordAdded(this, new BookRecordEventArgs(library, book));                 
                     break;
                 case MSG_TYPE.LIBRARY_RECORD_REMOVED:
                     Console.WriteLine("LIBRARY_RECORD_REMOVED");
                     dlhandle = param1;
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     rechandle = param2;
                     // The book is looked up before RemoveBook so the removed instance can still be
                     // passed on in BookRecordRemoved.
-                    book = dlvo2.FindBookRecord(rechandle);
-                    dlvo2.RemoveBook(book);
-                    BookRecordRemoved(this, new BookRecordEventArgs(dlvo2, book));                    
+                    book = library.FindBookRecord(rechandle);
+                    library.RemoveBook(book);
+                    BookRecordRemoved(this, new BookRecordEventArgs(library, book));                    
                     break;
                 case MSG_TYPE.LIBRARY_RECORD_CHANGED: //fires when bookrecord is changed-> invalidated, 
                     Console.WriteLine("LIBRARY_RECORD_CHANGED");
                     dlhandle = param1;
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     rechandle = param2;
-                    book = dlvo2.FindBookRecord(rechandle);
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle); //get the library the book is contained in
-                    dlvo2.UpdateBookTagList(book); //update the tags the book is added to with rebuilt bookrecord
+                    book = library.FindBookRecord(rechandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle); //get the library the book is contained in
+                    library.UpdateBookTagList(book); //update the tags the book is added to with rebuilt bookrecord
                     book.DispatchContentChangedEvent(); //update the UI
                     break;                    
                 case MSG_TYPE.LIBRARY_TAG_ADDED:
                     Console.WriteLine("LIBRARY_TAG_ADDED");
                     dlhandle = param1;
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     IntPtr handle = RMSDK_API.library_getPurchasedTag(dlhandle);  
                     IntPtr bhandle = RMSDK_API.library_getBorrowedTag(dlhandle);                    
                     // The built-in purchased and borrowed tags are fetched for each message and
                     // skipped, so only user tags are added and announced through TagAdded.
                     if (param2 != handle && param2 != bhandle)
                     {
-                        dlvo2.AddTag(param2); 
-                        dlvo2.AddTagName(param2);
-                        TagAdded(this, new TagEventArgs(dlvo2, dlvo2.FindTag(param2))); 
+                        library.AddTag(param2); 
+                        library.AddTagName(param2);
+                        TagAdded(this, new TagEventArgs(library, library.FindTag(param2))); 
                     }
                     break;
                 case MSG_TYPE.LIBRARY_TAG_CHANGED:
                     Console.WriteLine("LIBRARY_TAG_CHANGED");
                     dlhandle = param1;
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     // The new name is read from the SDK and written to both Name and AutoName,
                     // then TagChanged is raised.
-                    String s = dlvo2.GetTagName(param2);
-                    dlvo2.FindTag(param2).Name = s;
-                    dlvo2.FindTag(param2).AutoName = s;
-                    TagChanged(this, new TagEventArgs(dlvo2, dlvo2.FindTag(param2)));
+                    String s = library.GetTagName(param2);
+                    library.FindTag(param2).Name = s;
+                    library.FindTag(param2).AutoName = s;
+                    TagChanged(this, new TagEventArgs(library, library.FindTag(param2)));
                     break;
                 case MSG_TYPE.LIBRARY_TAG_REMOVED:
                     Console.WriteLine("LIBRARY_TAG_REMOVED");
                     dlhandle = param1;
-                    dlvo2 = ApplicationVO.FindDeviceLibrary(dlhandle);
+                    library = ApplicationVO.FindDeviceLibrary(dlhandle);
                     // TagRemoved is raised before DeleteTag so handlers still find the tag object
                     // in the library.
-                    TagRemoved(this, new TagEventArgs(dlvo2, dlvo2.FindTag(param2)));
-                    dlvo2.DeleteTag(param2);                   
+                    TagRemoved(this, new TagEventArgs(library, library.FindTag(param2)));
+                    library.DeleteTag(param2);                   
                     break;
                 case MSG_TYPE.DEVICE_ADDED:
                     Console.WriteLine("DEVICE_ADDED");
@@ -446,7 +446,7 @@ namespace DE.Model
                         if (deviceName == "")
                             deviceName = ModelRes.STR_UNKNOWN;
 
-                        String idbuf = ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(delegate(byte[] buffer, ref uint size)
+                        String providerId = ModelUtils.GetMutableString(new ModelUtils.GetMutableStringDelegate(delegate(byte[] buffer, ref uint size)
                             {
                                 RMSDK_API.deviceProvider_getIdentifier(
                                     RMSDK_API.device_getProvider(
@@ -454,7 +454,7 @@ namespace DE.Model
                             }));                       
                         // Partitions whose device provider is identified as "primary" are not
                         // reported as devices.
-                        if (idbuf != "primary")
+                        if (providerId != "primary")
                         {
                             DeviceAdded(this, new DeviceEventArgs(new DeviceVO("Device", deviceName, deviceURL, param1, deviceHandle)));
                         }

@@ -213,11 +213,11 @@ namespace DE.Model
             // UpdateNavigation may return a new zoom to apply; if not, only the scrollbar value is
             // refreshed. Monitoring ends afterwards either way.
             IsMonitorActive = true;
-            ReaderZoom range = ReaderVO.UpdateNavigation(false);
-            if (range != null)
+            ReaderZoom correctedZoom = ReaderVO.UpdateNavigation(false);
+            if (correctedZoom != null)
             {
                 IsMonitorActive = true;
-                ReaderVO.SetZoom(range);
+                ReaderVO.SetZoom(correctedZoom);
             }
             else
             {
@@ -307,7 +307,7 @@ namespace DE.Model
                 ReaderVO.Handle, ref oldMatrix.Value);
 
             // The caller's flag is kept for the navigation step.
-            bool flag2 = IsInvalidInternalNavigation;
+            bool callerIsInvalidInternalNavigation = IsInvalidInternalNavigation;
             IsInvalidInternalNavigation = true;
 
 
@@ -317,7 +317,7 @@ namespace DE.Model
             DE.Model.Utils.RMSDK_API.reader_getNavigationMatrix(
                 ReaderVO.Handle, ref matrix.Value);
             matrix.X = oldMatrix.X;
-            IsInvalidInternalNavigation = flag2;
+            IsInvalidInternalNavigation = callerIsInvalidInternalNavigation;
             SetNavigateMatrix(matrix);
             // Always ends with the flag cleared, even if the caller had set it; callers that set
             // it also clear it afterwards.

@@ -569,9 +569,9 @@ namespace DE.Model
 
                 if (rangeList != null)
                 {
-                    for (int rani = 0; rani < rangeList.Count; ++rani)
+                    for (int rangeIndex = 0; rangeIndex < rangeList.Count; ++rangeIndex)
                     {
-                        RangeVO range = rangeList[rani];
+                        RangeVO range = rangeList[rangeIndex];
                         if (range == null)
                         {
                             continue;
@@ -606,8 +606,8 @@ namespace DE.Model
                 if (match)
                 {
                     match = false;
-                    uint colorNumber2 = ModelUtils.GetColorNumber(activateHighlightColor);
-                    RMSDK_API.reader_setHighlightColor(ReaderVO.Handle, HIGHLIGHT_TYPE.HT_ANNOTATION, i, colorNumber2);
+                    uint activateColorNumber = ModelUtils.GetColorNumber(activateHighlightColor);
+                    RMSDK_API.reader_setHighlightColor(ReaderVO.Handle, HIGHLIGHT_TYPE.HT_ANNOTATION, i, activateColorNumber);
                 }
                 else
                 {

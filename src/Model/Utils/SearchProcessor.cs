@@ -140,13 +140,13 @@ namespace DE.Model.Utils
                 ForwardSearchRange.StartLocation = rangeEndLocation;
                 BackwardSearchRange.StartLocation = rangeStartLocation;
 
-                RangeVO m = new RangeVO();
-                m.StartLocation = rangeStartLocation;
-                m.EndLocation = rangeEndLocation;
+                RangeVO foundRange = new RangeVO();
+                foundRange.StartLocation = rangeStartLocation;
+                foundRange.EndLocation = rangeEndLocation;
                 RMSDK_API.location_release(rangeStartLocation);
                 RMSDK_API.location_release(rangeEndLocation);
 
-                return m;
+                return foundRange;
             }
             //Hit boundary without get found
             else if (currentSearchIndex != 0)

@@ -273,15 +273,13 @@ namespace DE.Model.VO
         /// </summary>
         public void RemoveBookToRecentReadBookList()
         {
-            List<BookRecordVO> bookss = new List<BookRecordVO>();
-            foreach (var boo in MainDataProxy.Instance.GetPrimaryLibrary()._recentReadBookList)
+            List<BookRecordVO> booksToRemove = new List<BookRecordVO>();
+            foreach (BookRecordVO book in MainDataProxy.Instance.GetPrimaryLibrary()._recentReadBookList)
             {
-                BookRecordVO book = boo;
-                if (book.LibHandle == this.Handle) bookss.Add(book);
+                if (book.LibHandle == this.Handle) booksToRemove.Add(book);
             }
-            foreach (var bo in bookss)
+            foreach (BookRecordVO book in booksToRemove)
             {
-                BookRecordVO book = bo;
                 MainDataProxy.Instance.GetPrimaryLibrary()._recentReadBookList.Remove(book);
             }
             this.OnPropertyChanged("RecentReadBookList");
@@ -393,7 +391,7 @@ namespace DE.Model.VO
         /// </summary>
         private string CreateTagHelper(string prefix)
         {
-            List<int> taglist = new List<int>();
+            List<int> usedNumbers = new List<int>();
             foreach (TagVO tag in _tagList)
             {
                 string name;
@@ -406,7 +404,7 @@ namespace DE.Model.VO
                     string number = name.Substring(prefix.Length);
                     try
                     {
-                        taglist.Add(int.Parse(number));
+                        usedNumbers.Add(int.Parse(number));
                     }
                     catch
                     {
@@ -414,18 +412,18 @@ namespace DE.Model.VO
                     }
                 }
             }
-            if (taglist.Count > 0)
+            if (usedNumbers.Count > 0)
             {
-                taglist.Sort();
+                usedNumbers.Sort();
                 // After sorting, the first index whose value isn't index plus one is the first
                 // gap; duplicates also stop the scan here.
-                for (int i = 0; i < taglist.Count; i++)
+                for (int i = 0; i < usedNumbers.Count; i++)
                 {
-                    if (taglist[i] != i + 1)
+                    if (usedNumbers[i] != i + 1)
                         return prefix + System.Convert.ToString(i + 1);
 
                 }
-                return prefix + System.Convert.ToString(taglist.Count + 1);
+                return prefix + System.Convert.ToString(usedNumbers.Count + 1);
 
             }
             else
