@@ -191,8 +191,7 @@ namespace DE.Model
 
             if (retCode == RET_CODE.SUCCESS)
             {
-                DisplayPermissionVO permision = new DisplayPermissionVO(rawPermission);
-                return permision;
+                return new DisplayPermissionVO(rawPermission);
             }
             else
             {
@@ -212,8 +211,7 @@ namespace DE.Model
 
             if (retCode == RET_CODE.SUCCESS)
             {
-                ExcerptPermissionVO permision = new ExcerptPermissionVO(rawPermission);
-                return permision;
+                return new ExcerptPermissionVO(rawPermission);
             }
             else
             {
@@ -233,8 +231,7 @@ namespace DE.Model
 
             if (retCode == RET_CODE.SUCCESS)
             {
-                PrintPermissionVO permision = new PrintPermissionVO(rawPermission);
-                return permision;
+                return new PrintPermissionVO(rawPermission);
             }
             else
             {
@@ -254,8 +251,7 @@ namespace DE.Model
 
             if (retCode == RET_CODE.SUCCESS)
             {
-                PlayPermissionVO permision = new PlayPermissionVO(rawPermission);
-                return permision;
+                return new PlayPermissionVO(rawPermission);
             }
             else
             {

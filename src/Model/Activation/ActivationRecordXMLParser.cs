@@ -29,7 +29,7 @@ namespace DE.Model.Activation
                 document.XmlResolver = null;
                 document.LoadXml(activationRecord);
                 // Only a top-level activationInfo element is read. Any other root adds nothing.
-                XmlElement activationInfoElement = (XmlElement)document[TAG_ACTIVATIONINFO];
+                XmlElement activationInfoElement = document[TAG_ACTIVATIONINFO];
                 if (activationInfoElement != null)
                 {
                     // Matches elements of any depth whose qualified name is exactly "credentials";
@@ -44,12 +44,12 @@ namespace DE.Model.Activation
                         String userNameMethod = null;
                         // A missing user or username element leaves that field null, and the entry
                         // is still added.
-                        XmlElement child = (XmlElement)element[TAG_USER];
+                        XmlElement child = element[TAG_USER];
                         if (child != null)
                         {
                             userID = child.InnerText;
                         }
-                        XmlElement userNameElement = (XmlElement)element[TAG_USERNAME];
+                        XmlElement userNameElement = element[TAG_USERNAME];
                         if (userNameElement != null)
                         {
                             userName = userNameElement.InnerText;
@@ -82,12 +82,12 @@ namespace DE.Model.Activation
                         String userID = null;
                         String userName = null;
                         String userNameMethod = null;
-                        XmlElement child = (XmlElement)element[TAG_USER];
+                        XmlElement child = element[TAG_USER];
                         if (child != null)
                         {
                             userID = child.InnerText;
                         }
-                        XmlElement userNameElement = (XmlElement)element[TAG_USERNAME];
+                        XmlElement userNameElement = element[TAG_USERNAME];
                         if (userNameElement != null)
                         {
                             userName = userNameElement.InnerText;
@@ -105,12 +105,12 @@ namespace DE.Model.Activation
                         String userID = null;
                         String userName = null;
                         String userNameMethod = null;
-                        XmlElement child = (XmlElement)element[TAG_ADEPT_USER];
+                        XmlElement child = element[TAG_ADEPT_USER];
                         if (child != null)
                         {
                             userID = child.InnerText;
                         }
-                        XmlElement userNameElement = (XmlElement)element[TAG_ADEPT_USERNAME];
+                        XmlElement userNameElement = element[TAG_ADEPT_USERNAME];
                         if (userNameElement != null)
                         {
                             userName = userNameElement.InnerText;

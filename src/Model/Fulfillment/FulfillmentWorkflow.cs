@@ -26,7 +26,7 @@ namespace DE.Model.Fulfillment
         private string _fname = null;
         
         private object _viewModel = null;
-        private nint CurrentAWHandler = IntPtr.Zero;
+        private nint CurrentFWHandler = IntPtr.Zero;
         /// <summary>
         /// Kept in a field so the delegate stays reachable for as long as native code holds its
         /// function pointer. A delegate that is only passed inline could be garbage-collected, and
@@ -58,9 +58,9 @@ namespace DE.Model.Fulfillment
             
             // The handle must exist before the start call. Every path that ends this workflow
             // releases this same handle.
-            this.CurrentAWHandler = this.FulfillmentDataProxy.CreateFulfillmentWorkflow(_callback);
+            this.CurrentFWHandler = this.FulfillmentDataProxy.CreateFulfillmentWorkflow(_callback);
             
-            this.FulfillmentDataProxy.StartFulfilWorkflow(this.CurrentAWHandler, FULFILLMENT_WORKFLOWS.FW_FULFILLMENT);
+            this.FulfillmentDataProxy.StartFulfilWorkflow(this.CurrentFWHandler, FULFILLMENT_WORKFLOWS.FW_FULFILLMENT);
         }
 
 
@@ -76,7 +76,7 @@ namespace DE.Model.Fulfillment
             // The file name is marshalled as UTF-16 while the account ID is ANSI.
             IntPtr cfname = Marshal.StringToHGlobalUni(_fname);
             
-            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentAWHandler, FULFILLMENT_USER_ACTION.FUA_NEXT, cfname, cID);
+            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentFWHandler, FULFILLMENT_USER_ACTION.FUA_NEXT, cfname, cID);
         }
 
        
@@ -90,7 +90,7 @@ namespace DE.Model.Fulfillment
         {
             ActivationWorkflow activation = sender as ActivationWorkflow;
             activation.WorkFlowDone -= ActivationWorkFlowDone;
-            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
             StartFulfillmentWorkflow();
         }
 
@@ -102,14 +102,14 @@ namespace DE.Model.Fulfillment
         {
             ActivationWorkflow activation = sender as ActivationWorkflow;
             activation.WorkFlowFailed -= ActivationWorkFlowFailed;
-            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
             MainWindow.Instance.IsEnabled = true;
             MainWindow.Instance.FulfillNext();
         }
 
         private void FulfillmentWorkflow_FulfillCancelled(object sender, EventArgs e)
         {
-            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentAWHandler, FULFILLMENT_USER_ACTION.FUA_CANCEL, IntPtr.Zero, IntPtr.Zero);
+            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentFWHandler, FULFILLMENT_USER_ACTION.FUA_CANCEL, IntPtr.Zero, IntPtr.Zero);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace DE.Model.Fulfillment
                     else
                     {
                         MessageBox.Show("Error! Check Activation.");
-                        this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+                        this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
                         MainWindow.Instance.IsEnabled = true;
                         MainWindow.Instance.FulfillNext();
                         ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
@@ -161,10 +161,10 @@ namespace DE.Model.Fulfillment
                     break;
                 case FULFILLMENT_STATE.FS_REQUEST_PASSHASH:
                     // param1 carries an ANSI string that the password dialog shows.
-                    Window passhashDialog = new PasshashDialog(Marshal.PtrToStringAnsi(param1),_isFirstTime);
+                    PasshashDialog passhashDialog = new PasshashDialog(Marshal.PtrToStringAnsi(param1),_isFirstTime);
                     _isFirstTime = false;
-                    ((PasshashDialog)passhashDialog).FulfillCancel += new EventHandler(FulfillmentWorkflow_FulfillCancel);
-                    ((PasshashDialog)passhashDialog).FulfillOK += new EventHandler<UserPasswordEventArgs>(FulfillmentWorkflow_FulfillOK);
+                    passhashDialog.FulfillCancel += new EventHandler(FulfillmentWorkflow_FulfillCancel);
+                    passhashDialog.FulfillOK += new EventHandler<UserPasswordEventArgs>(FulfillmentWorkflow_FulfillOK);
                     // Blocks until the dialog's OK or cancel handler has either sent the
                     // credentials or released the workflow.
                     passhashDialog.ShowDialog();
@@ -180,7 +180,7 @@ namespace DE.Model.Fulfillment
                     MainWindow.Instance._fulfillmentID = value;
                                         
                     // [title,author],index/N
-                    ((FulfillmentProgressDialogViewModel)_viewModel).ProgressContent = this.FulfillmentDataProxy.GetBookTitle(CurrentAWHandler);
+                    ((FulfillmentProgressDialogViewModel)_viewModel).ProgressContent = this.FulfillmentDataProxy.GetBookTitle(CurrentFWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).ProgressIndicator = String.Format(Properties.Resources.STR_0OF1, Convert.ToString(MainWindow.Instance.fulfillmentCount -MainWindow.Instance.fnames.Count +1), Convert.ToString(MainWindow.Instance.fulfillmentCount));
                     // The indicator above is fulfillmentCount - fnames.Count + 1; with 5 books and
                     // 3 left in fnames it shows 3 of 5. It is hidden for a single book, and
@@ -198,7 +198,7 @@ namespace DE.Model.Fulfillment
                     _isFirstTime = true;
                     break;
                 case FULFILLMENT_STATE.FS_DONE:
-                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
 
                     MainWindow.Instance.IsEnabled = true;
@@ -227,12 +227,12 @@ namespace DE.Model.Fulfillment
                      MainWindow.Instance.FulfillNext();
                     }
                     // Runs after whichever dialog was shown, for all three branches.
-                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
                     _isFirstTime = true;
                     break;
                 case FULFILLMENT_STATE.FS_FAILED:
-                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+                    this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
                     ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
                     MainWindow.Instance.IsEnabled = true;
                     MainWindow.Instance.FulfillNext();
@@ -256,7 +256,7 @@ namespace DE.Model.Fulfillment
         /// </summary>
         private void FulfillmentWorkflow_FulfillCancel(object sender, EventArgs e)
         {
-            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentAWHandler);
+            this.FulfillmentDataProxy.ReleaseFulfillmentWorkflow(this.CurrentFWHandler);
             ((FulfillmentProgressDialogViewModel)_viewModel).FulfillEnd();
             MainWindow.Instance.FulfillNext();
         }
@@ -266,7 +266,7 @@ namespace DE.Model.Fulfillment
         /// </summary>
         private void FulfillmentWorkflow_FulfillOK(object sender, UserPasswordEventArgs e)
         {
-            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentAWHandler, FULFILLMENT_USER_ACTION.FUA_NEXT, Marshal.StringToHGlobalAnsi(e.User), Marshal.StringToHGlobalAnsi(e.Password));
+            this.FulfillmentDataProxy.UpdateFulfillmentWorkflow(this.CurrentFWHandler, FULFILLMENT_USER_ACTION.FUA_NEXT, Marshal.StringToHGlobalAnsi(e.User), Marshal.StringToHGlobalAnsi(e.Password));
 
         }
 

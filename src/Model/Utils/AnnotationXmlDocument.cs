@@ -196,7 +196,7 @@ namespace DE.Model.Utils
             {
                 // Looks up the child by qualified name; returns null when the document has no
                 // annotationSet root.
-                return (XmlElement)this[ROOT_ELEMENT];
+                return this[ROOT_ELEMENT];
             }
         }
 
@@ -205,7 +205,7 @@ namespace DE.Model.Utils
             get
             {
 
-                return (XmlElement)XmlElementRoot[PUBLICATION_ELEMENT];
+                return XmlElementRoot[PUBLICATION_ELEMENT];
             }
         }
 
@@ -215,7 +215,7 @@ namespace DE.Model.Utils
             {
                 // Found by its "dc:" prefixed name, which matches elements created by
                 // CreateDCElement.
-                return (XmlElement)XmlElementPublication[DC_NAMESPACE_KEY + ":" + IDENTIFIER_ELEMENT];
+                return XmlElementPublication[DC_NAMESPACE_KEY + ":" + IDENTIFIER_ELEMENT];
             }
         }
 
@@ -223,7 +223,7 @@ namespace DE.Model.Utils
         {
             get
             {
-                return (XmlElement)XmlElementPublication[DC_NAMESPACE_KEY + ":" + TITLE_ELEMENT];
+                return XmlElementPublication[DC_NAMESPACE_KEY + ":" + TITLE_ELEMENT];
             }
         }
     }

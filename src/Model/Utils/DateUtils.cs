@@ -14,8 +14,7 @@ namespace DE.Model.Utils
             // 1970-01-01 00:00:01 UTC. Zero gives DateTime.MinValue and is not converted to local
             // time.
             DateTime date = t != 0 ? new DateTime(1970, 01, 01, 0, 0, 0).AddSeconds(t / 1000) : new DateTime();
-            DateTime timeOffset = t != 0 ? TimeZoneInfo.ConvertTimeFromUtc(date, TimeZoneInfo.Local) : date;
-            return timeOffset;
+            return t != 0 ? TimeZoneInfo.ConvertTimeFromUtc(date, TimeZoneInfo.Local) : date;
         }
 
         /// <summary>

@@ -306,8 +306,7 @@ namespace DE.Model.Utils
         /// </summary>
         public static string GenerateUUID()
         {
-            string result = "urn:uuid:" + Guid.NewGuid().ToString();
-            return result;
+            return "urn:uuid:" + Guid.NewGuid().ToString();
         }
 
         /// <summary>
