@@ -134,7 +134,7 @@ namespace DE.Model.VO
 
             if (cmpResult == -1)
             {
-                // start < end
+                // start < loc
                 cmpResult = -2;
                 locationHandle = RMSDK_API.reader_getLocationByBookmark(readerHandle, EndLocation);
                 if (locationHandle == IntPtr.Zero) {

@@ -62,7 +62,7 @@ namespace DE.Model.VO
 
 	PageDecoration _pageDecoration;
 
-	BookRecordVO _bookMark;
+	BookRecordVO _currentBook;
 
 	List<BookmarkVOBase> _currentPageBookmarkList;
 	List<BookmarkVOBase> _currentScreenAnnotationList;
@@ -449,7 +449,7 @@ namespace DE.Model.VO
 	    byte[] buffer = new byte[256];
 	    // Starts with 256 bytes. If the engine reports a larger needed size, the call is repeated
 	    // once with a buffer of exactly that size.
-	    uint size = (uint)buffer.Length; //255
+	    uint size = (uint)buffer.Length;
 
 	    RET_CODE ret;
 
@@ -515,7 +515,7 @@ namespace DE.Model.VO
 	    IntPtr begin = IntPtr.Zero, end = IntPtr.Zero;
 	    bool isSuccess = true;
 	    // Caps the walk at 100 link ranges, so pages with more links are listed only in part.
-	    int i = 0;		// For ignore EPV Get Next Issue
+	    int i = 0;
 
 	    isSuccess = RMSDK_API.reader_getFirstLinkRange(Handle, ref begin, ref end);
 	    while (isSuccess && i < 100)
@@ -752,7 +752,7 @@ namespace DE.Model.VO
 
 	// Reader State
 
-	public BookRecordVO CurrentBook { get { return _bookMark; } private set { _bookMark = value; } }
+	public BookRecordVO CurrentBook { get { return _currentBook; } private set { _currentBook = value; } }
 
 	public double PagePosition
 	{
@@ -1079,8 +1079,8 @@ namespace DE.Model.VO
 		double height = this._readerSize.Height - 16;
 
 		// Until the page size is measured it is 0, and the current zoom is kept.
-		bool good = height * this._currentPageSize.Width < width * this._currentPageSize.Height;
-		_zoomForFitPage.Value = this._currentPageSize.Width == 0 || this._currentPageSize.Height == 0 ? Zoom : good ?
+		bool isHeightLimiting = height * this._currentPageSize.Width < width * this._currentPageSize.Height;
+		_zoomForFitPage.Value = this._currentPageSize.Width == 0 || this._currentPageSize.Height == 0 ? Zoom : isHeightLimiting ?
 		    height / this._currentPageSize.Height :
 		    width / this._currentPageSize.Width;
 
