@@ -242,7 +242,7 @@ namespace DE
 
             // When the session ends, an open book is asked to close so its reading state can be
             // saved.
-            Application.Current.SessionEnding += delegate(Object a, SessionEndingCancelEventArgs b)
+            Application.Current.SessionEnding += delegate(Object sender, SessionEndingCancelEventArgs e)
             {
                 if (_readingView != null)
                 {
@@ -791,7 +791,7 @@ namespace DE
             if (listBoxBookshelves.SelectedIndex == 1)
             {
                 _viewModel.FilterNotRead();
-                comboBoxSort.SelectedIndex = 4;
+                comboBoxSort.SelectedIndex = (int)SortOrder.DateAdded;
                 updateDelShortcut();
 
             }
@@ -810,13 +810,13 @@ namespace DE
             if (listBoxBookshelves.SelectedIndex == 4)
             {
                 _viewModel.FilterRecentlyRead();
-                comboBoxSort.SelectedIndex = 3;
+                comboBoxSort.SelectedIndex = (int)SortOrder.LastRead;
                 updateDelShortcut();
             }
             if (listBoxBookshelves.SelectedIndex == 5)
             {
                 _viewModel.FilterRecentlyAdded();
-                comboBoxSort.SelectedIndex = 4;
+                comboBoxSort.SelectedIndex = (int)SortOrder.DateAdded;
                 updateDelShortcut();
             }
             if (listBoxBookshelves.SelectedIndex > systemBookshelfLastIndex)
@@ -824,7 +824,7 @@ namespace DE
                 currentEditItem = null;
                 _viewModel.selectedTag = listBoxBookshelves.SelectedItem as TagVO;
                 _viewModel.FilterTag();
-                comboBoxSort.SelectedIndex = 4;
+                comboBoxSort.SelectedIndex = (int)SortOrder.DateAdded;
                 Commands.RemoveBook.InputGestures.Clear();
                 Commands.RemoveFromBookshelf.InputGestures.Clear();
                 Commands.RemoveFromBookshelf.InputGestures.Add(new KeyGesture(Key.Delete));
@@ -1461,8 +1461,8 @@ namespace DE
                         listView.Focus();
                     // The book view model is dropped only after the focus step above, and the
                     // saved sort is put back once the reading view is gone. The reading view
-                    // reports its close through BookClosed, and that event lands here. Each branch
-                    // below picks what happens next, and the branches are tried in order: a
+                    // reports its close through BookClosed, and that event lands here. The branches
+                    // above pick what happens next, and the branches are tried in order: a
                     // dropped book, then a freshly fulfilled book, then a file path waiting to
                     // open, and only then a plain return to the library.
                     _bvm = null;
@@ -1739,7 +1739,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("titleHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 0;
+                comboBoxSort.SelectedIndex = (int)SortOrder.Title;
         }
 
         void SortBookByAuthor_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1747,7 +1747,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("authorHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 1;
+                comboBoxSort.SelectedIndex = (int)SortOrder.Author;
         }
 
         void SortBookByPublisher_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1755,7 +1755,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("publisherHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 2;
+                comboBoxSort.SelectedIndex = (int)SortOrder.Publisher;
         }
 
         void SortBookByDateAdded_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1763,7 +1763,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("dateAddedHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 4;
+                comboBoxSort.SelectedIndex = (int)SortOrder.DateAdded;
         }
 
         void SortBookByLastRead_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1771,7 +1771,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("lastReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 3;
+                comboBoxSort.SelectedIndex = (int)SortOrder.LastRead;
         }
 
         void SortBookByPages_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1779,7 +1779,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("lastPageReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 5;
+                comboBoxSort.SelectedIndex = (int)SortOrder.LastPageRead;
         }
 
         void SortBookByStatus_Executed(Object sender, ExecutedRoutedEventArgs e)
@@ -1787,7 +1787,7 @@ namespace DE
             if (btnListView.IsChecked == true)
                 FindByName("statusHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             else
-                comboBoxSort.SelectedIndex = 6;
+                comboBoxSort.SelectedIndex = (int)SortOrder.Status;
         }
 
         /// <summary>
@@ -2219,13 +2219,13 @@ namespace DE
             if (btnListView.IsChecked == true && VisualTreeHelper.GetChildrenCount(listView) > 0)
             {
                 
-                if (comboBoxSort.SelectedIndex == 0) FindByName("titleHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 1) FindByName("authorHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 2) FindByName("publisherHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 3) FindByName("lastReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 4) FindByName("dateAddedHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 5) FindByName("lastPageReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-                if (comboBoxSort.SelectedIndex == 6) FindByName("statusHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.Title) FindByName("titleHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.Author) FindByName("authorHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.Publisher) FindByName("publisherHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.LastRead) FindByName("lastReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.DateAdded) FindByName("dateAddedHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.LastPageRead) FindByName("lastPageReadHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                if (comboBoxSort.SelectedIndex == (int)SortOrder.Status) FindByName("statusHeader", listView).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             }
             else
             {
@@ -2233,91 +2233,91 @@ namespace DE
                 
                 if (listBoxBookshelves.SelectedIndex == 0)
                 {
-                    if (comboBoxSort.SelectedIndex == 0)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Title)
                         _lastSortDescription = new SortDescription("Title",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 1) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Author) 
                         _lastSortDescription = new SortDescription("Author",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 2) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Publisher) 
                         _lastSortDescription = new SortDescription("Publisher",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 3) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastRead) 
                         _lastSortDescription = new SortDescription("LastRead",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 4) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.DateAdded) 
                         _lastSortDescription = new SortDescription("DateAdded",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 5) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastPageRead) 
                         _lastSortDescription = new SortDescription("LastPageRead",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 6) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Status) 
                         _lastSortDescription = new SortDescription("Status",
                             _settings.AllItemsSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
                 }
                 else if (listBoxBookshelves.SelectedIndex == 2)
                 {
-                    if (comboBoxSort.SelectedIndex == 0) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Title) 
                         _lastSortDescription = new SortDescription("Title",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 1)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Author)
                         _lastSortDescription = new SortDescription("Author",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 2)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Publisher)
                         _lastSortDescription = new SortDescription("Publisher",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 3) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastRead) 
                         _lastSortDescription = new SortDescription("LastRead",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 4)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.DateAdded)
                         _lastSortDescription = new SortDescription("DateAdded",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 5) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastPageRead) 
                         _lastSortDescription = new SortDescription("LastPageRead",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 6) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Status) 
                         _lastSortDescription = new SortDescription("Status",
                             _settings.BorrowedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
                 }
                 else if (listBoxBookshelves.SelectedIndex == 3)
                 {
-                    if (comboBoxSort.SelectedIndex == 0)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Title)
                         _lastSortDescription = new SortDescription("Title",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 1) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Author) 
                         _lastSortDescription = new SortDescription("Author",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 2) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Publisher) 
                         _lastSortDescription = new SortDescription("Publisher",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 3)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastRead)
                         _lastSortDescription = new SortDescription("LastRead",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 4)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.DateAdded)
                         _lastSortDescription = new SortDescription("DateAdded",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 5) 
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastPageRead) 
                         _lastSortDescription = new SortDescription("LastPageRead",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 6)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Status)
                         _lastSortDescription = new SortDescription("Status",
                             _settings.PurchasedSortDir == 0 ? ListSortDirection.Ascending : ListSortDirection.Descending);
                 }
                 else
                 {
-                    if (comboBoxSort.SelectedIndex == 0)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Title)
                         _lastSortDescription = new SortDescription("Title", ListSortDirection.Ascending);
-                    if (comboBoxSort.SelectedIndex == 1)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Author)
                         _lastSortDescription = new SortDescription("Author", ListSortDirection.Ascending);
-                    if (comboBoxSort.SelectedIndex == 2)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Publisher)
                         _lastSortDescription = new SortDescription("Publisher", ListSortDirection.Ascending);
-                    if (comboBoxSort.SelectedIndex == 3)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastRead)
                         _lastSortDescription = new SortDescription("LastRead", ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 4)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.DateAdded)
                         _lastSortDescription = new SortDescription("DateAdded", ListSortDirection.Descending);
-                    if (comboBoxSort.SelectedIndex == 5)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.LastPageRead)
                         _lastSortDescription = new SortDescription("LastPageRead", ListSortDirection.Ascending);
-                    if (comboBoxSort.SelectedIndex == 6)
+                    if (comboBoxSort.SelectedIndex == (int)SortOrder.Status)
                         _lastSortDescription = new SortDescription("Status", ListSortDirection.Ascending);
                 }
                 listView.Items.SortDescriptions.Add(_lastSortDescription);
@@ -2695,19 +2695,18 @@ namespace DE
         private void ListBox_Drop(Object sender, DragDropEventArgs e)
         {
             
-            ListBox dest = listBoxBookshelves;
-            ListBox formListDirect = dest;
-                Object data = GetDataFromListBox(formListDirect, e.MouseEvtArgs.GetPosition(dest));
+            ListBox targetListBox = listBoxBookshelves;
+                Object data = GetDataFromListBox(targetListBox, e.MouseEvtArgs.GetPosition(targetListBox));
                 if (data != null)
                 {
                     TagVO destTag = data as TagVO;
                     if (destTag.ID == "SystemBookshelf" && MainDataProxy.Instance.CurrentLibrary == MainDataProxy.Instance.GetPrimaryLibrary()) return;
-                    Dictionary<BookViewModel, string> ds = e.Content as Dictionary<BookViewModel, string>;
+                    Dictionary<BookViewModel, string> draggedBooks = e.Content as Dictionary<BookViewModel, string>;
                     targetTag = destTag.Handle;
                     
                     if (MainDataProxy.Instance.CurrentLibrary != MainDataProxy.Instance.GetPrimaryLibrary())
                     {
-                        foreach (BookViewModel bvm in ds.Keys)
+                        foreach (BookViewModel bvm in draggedBooks.Keys)
                         {
                             copyBooks.Add(bvm);
                         }
@@ -2717,7 +2716,7 @@ namespace DE
                     }
                     else
                     {
-                        foreach (BookViewModel bvm in ds.Keys)
+                        foreach (BookViewModel bvm in draggedBooks.Keys)
                         {
                             bvm.Book.AttachTag(destTag);
                         }
@@ -2726,13 +2725,12 @@ namespace DE
                 }
                 else
                 {
-                    formListDirect = viewDevices.listBoxDevices;
-                    dest = formListDirect;
-                    data = GetDataFromListBox(formListDirect, e.MouseEvtArgs.GetPosition(dest));
+                    targetListBox = viewDevices.listBoxDevices;
+                    data = GetDataFromListBox(targetListBox, e.MouseEvtArgs.GetPosition(targetListBox));
                     if (data != null)
                     {
-                        Dictionary<BookViewModel, string> ds = e.Content as Dictionary<BookViewModel, string>;
-                        foreach (BookViewModel bvm in ds.Keys)
+                        Dictionary<BookViewModel, string> draggedBooks = e.Content as Dictionary<BookViewModel, string>;
+                        foreach (BookViewModel bvm in draggedBooks.Keys)
                         {
                             copyBooks.Add(bvm);
                         }
