@@ -257,8 +257,7 @@ namespace Chatter
 
         protected override List<AutomationPeer> GetChildrenCore()
         {
-            List<AutomationPeer> content = new List<AutomationPeer>();
-            return content;
+            return new List<AutomationPeer>();
         }
 
         protected override string GetClassNameCore()
@@ -427,8 +426,7 @@ namespace Chatter
             }
             DETextRange detr = (DETextRange)(this.pageRange.Clone());
             detr.CurrentPage = m_mainPage;
-            ITextRangeProvider[] ret = { detr };
-            return ret;
+            return new ITextRangeProvider[] { detr };
         }
         
         /// <summary>
@@ -436,8 +434,7 @@ namespace Chatter
         /// </summary>
         public ITextRangeProvider[] GetVisibleRanges()
         {
-            ITextRangeProvider[] ret = { DocumentRange };
-            return ret;
+            return new ITextRangeProvider[] { DocumentRange };
         }
 
         public ITextRangeProvider RangeFromChild(IRawElementProviderSimple childElement)

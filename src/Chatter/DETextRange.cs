@@ -107,25 +107,25 @@ namespace Chatter
             if (!(targetRange is DETextRange))
                 return 0;
 
-            int startPos, endPos;
+            int thisPos, targetPos;
             if (endpoint == TextPatternRangeEndpoint.Start)
             {
-                startPos = m_range.StartPos;
+                thisPos = m_range.StartPos;
             }
-            else // endPos
+            else // End
             {
-                startPos = m_range.EndPos > m_range.StartPos ? m_range.EndPos - 1: m_range.StartPos;
+                thisPos = m_range.EndPos > m_range.StartPos ? m_range.EndPos - 1: m_range.StartPos;
             }
 
             if (targetEndpoint == TextPatternRangeEndpoint.Start)
             {
-                endPos = ((DETextRange)targetRange).m_range.StartPos;
+                targetPos = ((DETextRange)targetRange).m_range.StartPos;
             }
-            else // endPos
+            else // End
             {
-                endPos = ((DETextRange)targetRange).m_range.EndPos > ((DETextRange)targetRange).m_range.StartPos ? ((DETextRange)targetRange).m_range.EndPos - 1 : ((DETextRange)targetRange).m_range.StartPos;
+                targetPos = ((DETextRange)targetRange).m_range.EndPos > ((DETextRange)targetRange).m_range.StartPos ? ((DETextRange)targetRange).m_range.EndPos - 1 : ((DETextRange)targetRange).m_range.StartPos;
             }
-            return startPos - endPos;
+            return thisPos - targetPos;
         }
 
         /// <summary>
@@ -179,8 +179,7 @@ namespace Chatter
 
         public double[] GetBoundingRectangles()
         {
-            double[] rectBound = { m_currentPage.PageRectange.Left, m_currentPage.PageRectange.Top, m_currentPage.PageRectange.Width, m_currentPage.PageRectange.Height };
-            return rectBound;
+            return new double[] { m_currentPage.PageRectange.Left, m_currentPage.PageRectange.Top, m_currentPage.PageRectange.Width, m_currentPage.PageRectange.Height };
         }
 
         public IRawElementProviderSimple[] GetChildren()
@@ -555,21 +554,21 @@ namespace Chatter
             switch (unit)
             {
                 case TextUnit.Character:
-                    int startPos = endpoint == TextPatternRangeEndpoint.Start ? m_range.StartPos : m_range.EndPos;
+                    int endpointPos = endpoint == TextPatternRangeEndpoint.Start ? m_range.StartPos : m_range.EndPos;
                     int charIndex = 0;
                     if (count < 0)
                     {
                         for (; count < 0; count++)
                         {
-                            charIndex = m_currentPage.PrevCharacter(startPos);
-                            if (charIndex < 0 || startPos == 0)
+                            charIndex = m_currentPage.PrevCharacter(endpointPos);
+                            if (charIndex < 0 || endpointPos == 0)
                             {
                                 headReached = true;
                                 break;
                             }
                             else
                             {
-                                startPos = charIndex;
+                                endpointPos = charIndex;
                                 moved++;
                             }
                         }
@@ -578,32 +577,32 @@ namespace Chatter
                     {
                         for (; count > 0; count--)
                         {
-                            charIndex = m_currentPage.NextCharacter(startPos);
-                            if (charIndex < 0 || startPos == Text.Length-1)
+                            charIndex = m_currentPage.NextCharacter(endpointPos);
+                            if (charIndex < 0 || endpointPos == Text.Length-1)
                             {
                                 endReached = true;
                                 break;
                             }
                             else
                             {
-                                startPos = charIndex;
+                                endpointPos = charIndex;
                                 moved++;
                             }
                         }
                     }
                     if (endpoint == TextPatternRangeEndpoint.Start)
                     {
-                        m_range = new Range(startPos, m_range.EndPos);
+                        m_range = new Range(endpointPos, m_range.EndPos);
                     }
                     else
                     {
-                        m_range = new Range(m_range.StartPos, startPos);
+                        m_range = new Range(m_range.StartPos, endpointPos);
                     }
                     break;
                 case TextUnit.Word:
-                    startPos = endpoint == TextPatternRangeEndpoint.Start ? m_range.StartPos : m_range.EndPos;
+                    endpointPos = endpoint == TextPatternRangeEndpoint.Start ? m_range.StartPos : m_range.EndPos;
 
-                    int wordIndex = m_currentPage.GetWordIndexByOffset(startPos);
+                    int wordIndex = m_currentPage.GetWordIndexByOffset(endpointPos);
 
                     if (count < 0)
                     {
@@ -640,16 +639,16 @@ namespace Chatter
                 case TextUnit.Paragraph:
                     if (endpoint == TextPatternRangeEndpoint.Start)
                     {
-                        startPos = m_range.StartPos;
+                        endpointPos = m_range.StartPos;
                     }
                     else
                     {
                         // An End endpoint is located by its last character, so an end that sits
                         // exactly on a paragraph boundary counts toward the paragraph before it.
-                        startPos = m_range.EndPos > 0 ? m_range.EndPos - 1 : 0;
+                        endpointPos = m_range.EndPos > 0 ? m_range.EndPos - 1 : 0;
                     }
 
-                    int paraIndex = m_currentPage.GetParagraphIndexByOffset(startPos);
+                    int paraIndex = m_currentPage.GetParagraphIndexByOffset(endpointPos);
                     bool atParaEnd = false;
 
                     if (count < 0)

@@ -238,23 +238,22 @@ namespace DE.ViewModel
             {
                 // Leading spaces pad the text inside the banner image; the pad width differs per
                 // message.
-                string space = " ";
-                string space2 = "  ";
-                string space3 = "   ";
+                string oneSpace = " ";
+                string twoSpaces = "  ";
+                string threeSpaces = "   ";
                 
                 if (_book.Status.Exist == BOOK_STATUS_EXIST.MISSING)
-                    return space + Resources.STR_MISSING;
+                    return oneSpace + Resources.STR_MISSING;
 
                 // The checks run in the same order as ThumbnailBanner so the text matches the
                 // banner image.
                 if (_book.Status.Permission == BOOK_STATUS_PERMISSION.EXPIRED)
-                    return space + Resources.STR_EXPIRED;
+                    return oneSpace + Resources.STR_EXPIRED;
 
                 // An error state shows the banner image with no text.
                 if (_book.Status.Permission == BOOK_STATUS_PERMISSION.ERROR)
                     return string.Empty;
 
-                DateTime expirationDate = _book.Expiration;
                 TimeSpan span = _book.Expiration - DateTime.Now;
                 int numberOfDays = span.Days;
 
@@ -264,27 +263,27 @@ namespace DE.ViewModel
                     return Resources.STR_DUE_TODAY;
 
                 if ((numberOfDays < 0 || numberOfDays > 27) && _book.Status.Permission == BOOK_STATUS_PERMISSION.BORROWED)
-                    return space3 + Resources.STR_LOAN;
+                    return threeSpaces + Resources.STR_LOAN;
 
                 if (numberOfDays == 1)
-                    return space3 + numberOfDays + space + Resources.STR_DAY;
+                    return threeSpaces + numberOfDays + oneSpace + Resources.STR_DAY;
 
                 // Day ranges: 2..6 show the count, 7..13 one week, 14..20 two weeks, and 21..27
                 // three weeks; 10 days left reads as one week.
                 if (numberOfDays > 1 && numberOfDays < 7)
-                    return space2 + numberOfDays + space + Resources.STR_DAYS;
+                    return twoSpaces + numberOfDays + oneSpace + Resources.STR_DAYS;
 
                 if (numberOfDays > 6 && numberOfDays < 14)
-                    return space2 + Resources.STR_ONE_WEEK;
+                    return twoSpaces + Resources.STR_ONE_WEEK;
 
                 if (numberOfDays > 13 && numberOfDays < 21)
-                    return space + Resources.STR_TWO_WEEKS;
+                    return oneSpace + Resources.STR_TWO_WEEKS;
 
                 if (numberOfDays > 20 && numberOfDays < 28)
-                    return space + Resources.STR_THREE_WEEKS;
+                    return oneSpace + Resources.STR_THREE_WEEKS;
 
                 if ((numberOfDays < 0 || numberOfDays > 27) && _book.Status.Permission == BOOK_STATUS_PERMISSION.PERMANENT && _book.Status.Progress == BOOK_STATUS_PROGRESS.NEW)
-                    return space3 + Resources.STR_NEW;
+                    return threeSpaces + Resources.STR_NEW;
 
                 // Anything not matched, such as a permanent book already opened, shows no text.
                 return string.Empty;

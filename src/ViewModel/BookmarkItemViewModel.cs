@@ -405,7 +405,7 @@ namespace DE.ViewModel
             get
             {
                 // Whitespace runs are collapsed, so multi-line selections show on one line.
-                return removeWhiteSpace(Bookmark.TargetText);
+                return collapseWhiteSpace(Bookmark.TargetText);
             }
         }
 
@@ -523,16 +523,16 @@ namespace DE.ViewModel
         {
             get
             {
-                return removeWhiteSpace(Bookmark.Notes);
+                return collapseWhiteSpace(Bookmark.Notes);
             }
         }
 
         /// <summary>
-        /// Remove whitespace.
+        /// Collapses each whitespace run to one space and trims the ends.
         /// </summary>
         /// <param name="str">Target string.</param>
-        /// <returns>Result of Remove whitespace.</returns>
-        private string removeWhiteSpace(string str)
+        /// <returns>The collapsed string.</returns>
+        private string collapseWhiteSpace(string str)
         {
             // A null input stays null rather than becoming "", which is why the container height
             // checks see null as non-empty.
@@ -542,8 +542,7 @@ namespace DE.ViewModel
                 // Every run of whitespace, including tabs and newlines, becomes a single space,
                 // and then the ends are trimmed. For example, "  a\n\n b " becomes "a b", and "
                 // " becomes "".
-                Regex target = new Regex(@"\s+");
-                ret = target.Replace(str, " ").Trim();
+                ret = new Regex(@"\s+").Replace(str, " ").Trim();
             }
 
             return ret;

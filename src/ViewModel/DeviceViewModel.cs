@@ -93,12 +93,12 @@ namespace DE.ViewModel
             uint length = Model.Utils.RMSDK_API.library_getRecordsLength(libHandle);
             Console.WriteLine("Device has " + length + " records");
 
-            DeviceLibraryVO vote = new DeviceLibraryVO(libHandle);
-            vote.Type = "tethered";
-            vote.Name = e.Partition.Name;
-            vote.RootURL = e.Partition.RootURL;
-            vote.DeviceHandle = e.Partition.DeviceHandle;
-            MainDataProxy.Instance.ApplicationVO.DeviceLibraryList.Add(vote);
+            DeviceLibraryVO deviceLibrary = new DeviceLibraryVO(libHandle);
+            deviceLibrary.Type = "tethered";
+            deviceLibrary.Name = e.Partition.Name;
+            deviceLibrary.RootURL = e.Partition.RootURL;
+            deviceLibrary.DeviceHandle = e.Partition.DeviceHandle;
+            MainDataProxy.Instance.ApplicationVO.DeviceLibraryList.Add(deviceLibrary);
 
             IsDeviceVisible = true;
         }
@@ -110,10 +110,8 @@ namespace DE.ViewModel
         private void OnDeviceRemoved(object sender, DeviceEventArgs e)
         {
             Collection<DeviceVO> list = new Collection<DeviceVO>();
-            DeviceVO device;
-            foreach (DeviceVO vo in this.Devices)
+            foreach (DeviceVO device in this.Devices)
             {
-                device = vo;
                 if(device.DeviceHandle == e.Partition.DeviceHandle)
                 {
                     list.Add(device);
@@ -121,9 +119,8 @@ namespace DE.ViewModel
             }
 
             DeviceLibraryVO deviceLibraryVO;
-            foreach (DeviceVO vo in list)
+            foreach (DeviceVO device in list)
             {
-                device = vo;
                 deviceLibraryVO = MainDataProxy.Instance.ApplicationVO.FindDeviceLibrary(device.LibHandle);
                 if (deviceLibraryVO != null)
                 {
@@ -152,22 +149,17 @@ namespace DE.ViewModel
             {
                 Model.Utils.RMSDK_API.partition_getRootURL(e.PartitionHandle, buffer, ref size);
             });
-            DeviceVO device;
-            foreach (DeviceVO vo in this.Devices)
+            foreach (DeviceVO device in this.Devices)
             {
-                device = vo;
                 if (device.RootURL == usbRooturl)
                 {
                     list.Add(device);
                 }
             }
-            IntPtr devHandle;
             DeviceLibraryVO deviceLibraryVO;
-            foreach (DeviceVO vo in list)
+            foreach (DeviceVO device in list)
             {
-                device = vo;
-                devHandle = device.LibHandle;
-                deviceLibraryVO = MainDataProxy.Instance.ApplicationVO.FindDeviceLibrary(devHandle);
+                deviceLibraryVO = MainDataProxy.Instance.ApplicationVO.FindDeviceLibrary(device.LibHandle);
                 if (deviceLibraryVO != null)
                 {
                     deviceLibraryVO.RemoveBookToRecentReadBookList();

@@ -281,16 +281,16 @@ namespace DE.ViewModel
         {
             get
             {
-                // The leading spaces pad the text so it sits on the ribbon image; the names do not
-                // match the actual counts, so keep the strings as they are when tuning layout.
-                string threeSpace = " ";
-                string fourSpace = "  ";
-                string fiveSpace = "   ";
+                // The leading spaces pad the text so it sits on the ribbon image; keep the strings as
+                // they are when tuning layout.
+                string oneSpace = " ";
+                string twoSpaces = "  ";
+                string threeSpaces = "   ";
 
                 if (_book.Status.Exist == BOOK_STATUS_EXIST.MISSING)
-                    return threeSpace + Resources.STR_MISSING;
+                    return oneSpace + Resources.STR_MISSING;
                 else if (_book.Status.Permission == BOOK_STATUS_PERMISSION.EXPIRED)
-                    return threeSpace + Resources.STR_EXPIRED;
+                    return oneSpace + Resources.STR_EXPIRED;
                 else if (_book.Status.Permission == BOOK_STATUS_PERMISSION.ERROR)
                     return string.Empty;
                 else
@@ -303,19 +303,19 @@ namespace DE.ViewModel
                     if (days == 0)
                         return Resources.STR_DUE_TODAY;
                     else if ((days < 0 || days > 27) && _book.Status.Permission == BOOK_STATUS_PERMISSION.BORROWED)
-                        return fiveSpace + Resources.STR_LOAN;
+                        return threeSpaces + Resources.STR_LOAN;
                     else if (days == 1)
-                        return fiveSpace + days + threeSpace + Resources.STR_DAY;
+                        return threeSpaces + days + oneSpace + Resources.STR_DAY;
                     else if (days > 1 && days < 7)
-                        return fourSpace + days + threeSpace + Resources.STR_DAYS;
+                        return twoSpaces + days + oneSpace + Resources.STR_DAYS;
                     else if (days > 6 && days < 14)
-                        return fourSpace + Resources.STR_ONE_WEEK;
+                        return twoSpaces + Resources.STR_ONE_WEEK;
                     else if (days > 13 && days < 21)
-                        return threeSpace + Resources.STR_TWO_WEEKS;
+                        return oneSpace + Resources.STR_TWO_WEEKS;
                     else if (days > 20 && days < 28)
-                        return threeSpace + Resources.STR_THREE_WEEKS;
+                        return oneSpace + Resources.STR_THREE_WEEKS;
                     else if ((days < 0 || days > 27) && _book.Status.Permission == BOOK_STATUS_PERMISSION.PERMANENT && _book.Status.Progress == BOOK_STATUS_PROGRESS.NEW)
-                        return fiveSpace + Resources.STR_NEW;
+                        return threeSpaces + Resources.STR_NEW;
                     else
                         return string.Empty;
                 }

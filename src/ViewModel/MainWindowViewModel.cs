@@ -445,9 +445,8 @@ namespace DE.ViewModel
                 if (PrimaryLibraryBooks == null)
                 {
                     PrimaryLibraryBooks = new ObservableCollection<BookViewModel>();
-                    foreach (BookViewModel b in LibraryBooks)
+                    foreach (BookViewModel book in LibraryBooks)
                     {
-                        BookViewModel book = b;
                         PrimaryLibraryBooks.Add(book);
                     }
                 }
@@ -728,10 +727,8 @@ namespace DE.ViewModel
         /// </summary>
         private void OnBookRemovedToLibrary(object sender, BookRecordEventArgs e)
         {
-            BookViewModel bvm;
-            foreach (BookViewModel item in _libraryBooks)
+            foreach (BookViewModel bvm in _libraryBooks)
             {
-                bvm = item;
                 if (bvm.Book == e.BookRecord)
                 {
                     _libraryBooks.Remove(bvm);
@@ -743,9 +740,8 @@ namespace DE.ViewModel
                 this.NoFiltering(_mainDataProxy.CurrentLibrary.Name);
             if (PrimaryLibraryBooks != null)
             {
-                foreach (BookViewModel item in PrimaryLibraryBooks)
+                foreach (BookViewModel bvm in PrimaryLibraryBooks)
                 {
-                    bvm = item;
                     if (bvm.Book == e.BookRecord)
                     {
                         PrimaryLibraryBooks.Remove(bvm);
@@ -779,13 +775,13 @@ namespace DE.ViewModel
         /// </summary>
         private void OnBookClosed(object sender, ReaderEventArgs e)
         {
-            foreach (BookViewModel i in _libraryBooks)
+            foreach (BookViewModel book in _libraryBooks)
             {
-                if (i.Book == e.Reader.CurrentBook)
+                if (book.Book == e.Reader.CurrentBook)
                 {
-                    i.LastRead = e.Reader.CurrentBook.LastReadTime;
-                    i.LastPageRead = new PageRead(e.Reader.CurrentBook);
-                    i.Status = e.Reader.CurrentBook.Status.DisplayValue;
+                    book.LastRead = e.Reader.CurrentBook.LastReadTime;
+                    book.LastPageRead = new PageRead(e.Reader.CurrentBook);
+                    book.Status = e.Reader.CurrentBook.Status.DisplayValue;
                     break;
                 }
             }
@@ -1169,7 +1165,7 @@ namespace DE.ViewModel
         /// batch. Later calls reuse it. Each copy is queued at Background priority, so copies run
         /// in the order they were requested.
         /// </summary>
-        internal void CopyBook(BookViewModel recordVO, IntPtr tagHandle)
+        internal void CopyBook(BookViewModel book, IntPtr tagHandle)
         {
             MainWindow.Instance.IsEnabled = false;
             if (MainWindow.Instance.copyBooks.Count == MainWindow.Instance.copyBookCount)
@@ -1181,7 +1177,7 @@ namespace DE.ViewModel
                 System.Windows.Threading.DispatcherPriority.Background,
                 new ThreadStart(delegate()
                 {
-                    copyWorkflow.StartCopyWorkflow(recordVO, tagHandle);
+                    copyWorkflow.StartCopyWorkflow(book, tagHandle);
                 }));
         }
         #endregion

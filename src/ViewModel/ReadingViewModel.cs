@@ -884,18 +884,18 @@ namespace DE.ViewModel
         /// <returns></returns>
         private string getSelectionText()
         {
-            var readerVar = _reader.Handle;
-            int count = RMSDK_API.reader_getHighlightCount(readerVar, HIGHLIGHT_TYPE.HT_SELECTION);
+            var readerHandle = _reader.Handle;
+            int count = RMSDK_API.reader_getHighlightCount(readerHandle, HIGHLIGHT_TYPE.HT_SELECTION);
 
             if (count > 0)
             {
                 IntPtr begin = IntPtr.Zero;
                 IntPtr end = IntPtr.Zero;
-                RMSDK_API.reader_getHighlightRange(readerVar, HIGHLIGHT_TYPE.HT_SELECTION, 0, ref begin, ref end);
+                RMSDK_API.reader_getHighlightRange(readerHandle, HIGHLIGHT_TYPE.HT_SELECTION, 0, ref begin, ref end);
 
                 string text = ModelUtils.GetMutableString(delegate(byte[] buffer, ref uint size)
                 {
-                    RMSDK_API.reader_getRangeText(readerVar, begin, end, buffer, ref size);
+                    RMSDK_API.reader_getRangeText(readerHandle, begin, end, buffer, ref size);
                 });
                 // The highlight range locations belong to the caller and are released after the
                 // text has been read.

@@ -53,10 +53,10 @@ namespace DE.Model.Copy
             _callback = new CallBackDelegate(CopyWorkflowCallBack);
         }
 
-        public void StartCopyWorkflow(BookViewModel recordVO, IntPtr tagHandle)
+        public void StartCopyWorkflow(BookViewModel book, IntPtr tagHandle)
         {
-            bookName = recordVO.Title;
-            record_handle = recordVO.Book.Handle;
+            bookName = book.Title;
+            record_handle = book.Book.Handle;
             this.CopyDataProxy.StartCopyWorkflow(CurrentCWHandler, record_handle, lib_handle, tagHandle);
         }
 

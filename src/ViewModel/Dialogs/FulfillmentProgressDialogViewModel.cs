@@ -44,8 +44,7 @@ namespace DE.ViewModel.Dialogs
             {
                 // The stored text is put into the STR_FULFILLING0 resource on every read. Setting
                 // "Book" returns that resource with "Book" in place of {0}, not "Book" itself.
-                String ret = String.Format( Resources.STR_FULFILLING0, _progressContent );
-                return ret;
+                return String.Format( Resources.STR_FULFILLING0, _progressContent );
             }
             set
             {
