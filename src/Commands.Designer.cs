@@ -110,7 +110,7 @@ namespace DE {
             Commands.EditNote = new RoutedUICommand("EditNote", "EditNote", typeof(Commands));
             Commands.FullScreen = new RoutedUICommand("FullScreen", "FullScreen", typeof(Commands));
             Commands.ShowNotePanel = new RoutedUICommand("ShowNotePanel", "ShowNotePanel", typeof(Commands));
-            Commands.AddNoteToSelection = new RoutedUICommand("AddNoteToSelection", "SAddNoteToSelectionhowNotePanel", typeof(Commands));
+            Commands.AddNoteToSelection = new RoutedUICommand("AddNoteToSelection", "AddNoteToSelection", typeof(Commands));
             Commands.ShowGoToPageWindow = new RoutedUICommand("ShowGoToPageWindow", "ShowGoToPageWindow", typeof(Commands));
             Commands.DisplaySinglePage = new RoutedUICommand("Single Page", "DisplaySinglePage", typeof(Commands));
             Commands.DisplaySinglePageContinue = new RoutedUICommand("Single Page Continuous", "DisplaySinglePageContinue", typeof(Commands));
