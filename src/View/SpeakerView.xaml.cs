@@ -31,8 +31,6 @@ namespace DE.View
             // The view model must exist before UpdateHighContrast and Start, because Start reads
             // its ReaderVO.Status and the timer methods depend on it.
             _viewModel = new SpeakerViewModel();
-            // Removed again inside speakerStopped, so speakerClosed is raised once per Start.
-            _viewModel.speakerStopped += speakerStopped;
             DataContext = _viewModel;
 
 			UpdateHighContrast();
@@ -49,6 +47,7 @@ namespace DE.View
         }
         public void Start()
         {
+            // Removed again inside speakerStopped, so speakerClosed is raised once per Start.
             _viewModel.speakerStopped -= speakerStopped;
             _viewModel.speakerStopped += speakerStopped;
             _viewModel.Init();
