@@ -68,7 +68,7 @@ namespace DE.ViewModel
         /// <param name="author">Book Author.</param>
         /// <param name="publisher">Book publisher.</param>
         public BookViewModel(string title, string author, string publisher) {
-            _book = new BookRecordVO(new System.IntPtr());
+            _book = new BookRecordVO(new System.IntPtr()) { Title = title, Author = author, Publisher = publisher };
             _book.PropertyChanged += new PropertyChangedEventHandler(bookPropertyChanged);
         }
 

@@ -288,8 +288,9 @@ namespace DE.Model.Utils
             CI_STATUS ciret = RMSDK_API.reader_iterateSpeakUnit(reader_handle, ref it, unit, ref bufferSize, rangeBeginLoc, rangeEndLoc);
 
             // bufferSize comes back as a byte count that includes one trailing byte, which is
-            // dropped. A count of 6 decodes the first 5 bytes.
-            strUnit = System.Text.Encoding.UTF8.GetString(unit, 0, (int)bufferSize - 1);
+            // dropped. A count of 6 decodes the first 5 bytes. A buffer too small is left unfilled
+            // and the count is the size it needs, so nothing is decoded then.
+            strUnit = ciret == CI_STATUS.CI_NOT_ENOUGH_BUFFER ? "" : System.Text.Encoding.UTF8.GetString(unit, 0, (int)bufferSize - 1);
 
             bool emptyOnly = strUnit != null && !strUnit.Trim().Equals("") 
                 && !strUnit.Trim().Equals("\n") ?
@@ -303,11 +304,13 @@ namespace DE.Model.Utils
                 ciret == CI_STATUS.CI_SCREEN_NOT_END))
             {
                 // Keeps the size passed in at no less than 512 when the previous call returned a
-                // smaller count.
+                // smaller count, and enlarges the buffer to a larger count it asked for.
                 bufferSize = Math.Max( bufferSize, INIT_BUFFERSIZE );
+                if (bufferSize > unit.Length) unit = new byte[bufferSize];
                 ciret = RMSDK_API.reader_iterateSpeakUnit( reader_handle, ref it,
                     unit, ref bufferSize, rangeBeginLoc, rangeEndLoc);
-                strUnit += System.Text.Encoding.UTF8.GetString(unit, 0, (int)bufferSize - 1);
+                if (ciret != CI_STATUS.CI_NOT_ENOUGH_BUFFER)
+                    strUnit += System.Text.Encoding.UTF8.GetString(unit, 0, (int)bufferSize - 1);
                 emptyOnly = strUnit != null && !strUnit.Trim().Equals("")
                     && !strUnit.Trim().Equals("\n") ?
                     false : true;

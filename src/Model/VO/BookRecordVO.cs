@@ -507,11 +507,11 @@ namespace DE.Model.VO
 
         public String ContentURL { get; private set; }
 
-        public String Title { get; private set; }
+        public String Title { get; internal set; }
 
-        public String Author { get; private set; }
+        public String Author { get; internal set; }
 
-        public String Publisher { get; private set; }
+        public String Publisher { get; internal set; }
 
         /// <summary>
         /// Number of pages as text; "0" while the metadata was not read.

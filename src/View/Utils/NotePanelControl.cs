@@ -275,9 +275,8 @@ namespace DE.View.Utils
             // open note just returns the existing panel.
             if (notePanelViewModel.NotePanel == null)
             {
-                // IsVisible is set before the panel is added. Its change notification reaches
-                // UpdateVisibility and calls ShowNotePanel again, which is harmless because the
-                // map already holds the view model.
+                // ShowNotePanel is reached from IsVisible's change notification, so IsVisible is
+                // already true here and setting it raises no second notification.
                 annotation.IsVisible = true;
                 NotePanel np = notePanelPool.GetNotePanel();
                 np.ViewModel = notePanelViewModel;
